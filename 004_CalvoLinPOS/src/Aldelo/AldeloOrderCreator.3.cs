@@ -1,0 +1,77 @@
+using System;
+using System.Linq;
+using CalvoLin.Core;
+using System.Xml.Linq;
+using NLog;
+using Microsoft.CSharp.RuntimeBinder;
+
+namespace CalvoLin.POS.Aldelo
+{
+    public partial class AldeloOrderCreator : IOrderCreator
+    {
+        int FindOrUpdateCustomer(Order order, bool isSecondCall = false)
+        {
+            dynamic result = ((dynamic)_api).ExecuteGetXmlReturn(string.Format("SELECT * from CustomerFiles where PhoneNumber = '{0}'", CustomerPhone(order).EscapeQueryParam()));
+
+            string xml = (string)result.ToXml();
+
+            XElement xdoc = XElement.Parse(xml);
+
+            XElement customerId = xdoc.Descendants("CustomerID").FirstOrDefault();
+
+            if (customerId == null)
+            {
+                if(string.IsNullOrWhiteSpace(order.CustomerAddress)){
+                    order.CustomerAddress = "No Address";
+                }
+
+                dynamic result2 = ((dynamic)_api).ExecuteGetXmlReturn("select PremiseZipCode from GeneralSettings");
+
+                string xml2 = (string)result2.ToXml();
+
+                XElement xdoc2 = XElement.Parse(xml2);
+
+                XElement zipCode = xdoc2.Descendants("PremiseZipCode").FirstOrDefault();
+
+                //if the store zipcode returns something use it
+                if (zipCode != null)
+                {
+                    order.ZipCode = (string)zipCode;
+                }
+
+                var cp = CustomerPhone(order);
+
+                string query = string.Format("insert into CustomerFiles (CustomerName, PhoneNumber, DeliveryAddress, ZipCode, DeliveryCharge, DeliveryComp, RowGUID) values ('{0}', '{1}', '{2}', '{3}', '{4}', 0, '{5}')", order.CustomerName.EscapeQueryParam(), cp.EscapeQueryParam(), order.CustomerAddress.EscapeQueryParam(), order.ZipCode.EscapeQueryParam(), order.DeliveryFee, Guid.NewGuid());
+
+                if (sendAddressLine2ToDeliveryRemarks && !string.IsNullOrWhiteSpace(order.AddressLine2))
+                {
+                    //insert into DeliveryRemarks
+                    query = string.Format("insert into CustomerFiles (CustomerName, PhoneNumber, DeliveryAddress, DeliveryRemarks, ZipCode, DeliveryCharge, DeliveryComp, RowGUID) values ('{0}', '{1}', '{2}', '{3}', '{4}', '{5}', 0, '{6}')", order.CustomerName.EscapeQueryParam(), cp.EscapeQueryParam(), order.AddressLine1.EscapeQueryParam(), order.AddressLine2.EscapeQueryParam(), order.ZipCode.EscapeQueryParam(), order.DeliveryFee, Guid.NewGuid());
+                }
+
+                //on second call, we failed to create the customer
+                if (isSecondCall)
+                {
+                    logger.Error("Error creating customer, query: " + query);
+                    throw new Exception("Error creating customer, query: " + query);
+                }
+
+                ((dynamic)_api).ExecuteSQL(query);
+
+                return FindOrUpdateCustomer(order, true);
+            }
+            else
+            {
+                var custId = (int)customerId;
+
+                //update the DeliveryAddress of the customer if it wasn't a second call
+                if (!isSecondCall)
+                {
+                    ((dynamic)_api).ExecuteSQL(string.Format("update CustomerFiles set DeliveryAddress = '{0}' where CustomerID = {1}", order.CustomerAddress.EscapeQueryParam(), custId));
+                }
+
+                return custId;
+            }
+        }
+    }
+}
