@@ -47,7 +47,7 @@ namespace CalvoLin.Micros3700
 		private void FixSqlAnywhereFiles()
 		{
 			// The first successful call caches the executable's directory in rootPath.
-			string path = rootPath ?? Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
+			string path = rootPath ?? AppDomain.CurrentDomain.BaseDirectory;
 
 			if(path == null)
 				return;
@@ -68,7 +68,7 @@ namespace CalvoLin.Micros3700
 
 		private string GetOverrideConnectionString()
 		{
-			string path = rootPath ?? Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
+			string path = rootPath ?? AppDomain.CurrentDomain.BaseDirectory;
 
 			if(path == null)
 				return null;

@@ -508,7 +508,7 @@ namespace CalvoLin.POS
         {
             // A relative path is resolved against the executable's folder rather than the working
             // directory, so a start from the scheduled task finds the same file.
-            string currentDirectory = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
+            string currentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             if (currentDirectory != null)
                 path = Path.Combine(currentDirectory, path);
 
@@ -600,7 +600,7 @@ namespace CalvoLin.POS
         public void Save(string path = "settings.js")
         {
             // Uses the same folder rule as Load, so both read and write one file.
-            string currentDirectory = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
+            string currentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             if (currentDirectory != null)
                 path = Path.Combine(currentDirectory, path);
 

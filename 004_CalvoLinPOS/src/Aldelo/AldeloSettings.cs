@@ -51,7 +51,7 @@ namespace CalvoLin.POS.Aldelo {
                 return;
             }
 
-            var directory = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
+            var directory = AppDomain.CurrentDomain.BaseDirectory;
             // With no directory, path stays relative to the current working directory.
             if (directory != null)
                 path = Path.Combine(directory, path);

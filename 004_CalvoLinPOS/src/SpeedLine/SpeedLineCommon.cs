@@ -80,7 +80,8 @@ namespace CalvoLin.POS.SpeedLine
 
             } while (bytes != 0);
 
-            return messageData.ToString();
+            // The "<EOF>" marker ends the message; it is not part of the reply.
+            return messageData.ToString().Replace("<EOF>", string.Empty);
         }
 
     }

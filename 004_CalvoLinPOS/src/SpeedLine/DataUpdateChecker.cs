@@ -1,0 +1,6 @@
+namespace CalvoLin.POS.SpeedLine
+{
+    public class DataUpdateChecker
+    {
+    }
+}

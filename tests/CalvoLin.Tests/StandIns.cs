@@ -1,0 +1,86 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Threading;
+using Xunit;
+
+namespace CalvoLin.Tests
+{
+    /// <summary>
+    /// Starts the back-end stand-in (stubs/orderhub) on the port App.config's UrlBase names, with a
+    /// fresh data folder, for every test that talks to the back end.
+    /// </summary>
+    public class OrderHub : IDisposable
+    {
+        public const string Url = "http://127.0.0.1:5071/";
+        public static readonly string Root = FindRoot();
+        public readonly string Data = Path.Combine(Path.GetTempPath(), "orderhub-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly Process process;
+
+        public OrderHub()
+        {
+            process = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(Root, "stubs", "orderhub", "orderhub.py") + "\" --port 5071 --data \"" + Data + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardError = true,
+                RedirectStandardOutput = true
+            });
+            process.ErrorDataReceived += (s, e) => { };
+            process.OutputDataReceived += (s, e) => { };
+            process.BeginErrorReadLine();
+            process.BeginOutputReadLine();
+            for (int i = 0; i < 300 && !File.Exists(Path.Combine(Data, "ready")); i++)
+                Thread.Sleep(100);
+            Assert.True(File.Exists(Path.Combine(Data, "ready")), "the back-end stand-in did not start");
+        }
+
+        public string Post(string path, string json)
+        {
+            using (var client = new WebClient())
+            {
+                client.Headers[HttpRequestHeader.ContentType] = "application/json";
+                return client.UploadString(Url + path, json);
+            }
+        }
+
+        public string Read(params string[] path)
+        {
+            var file = Path.Combine(Data, Path.Combine(path));
+            return File.Exists(file) ? File.ReadAllText(file) : null;
+        }
+
+        public string[] Files(params string[] path)
+        {
+            var folder = Path.Combine(Data, Path.Combine(path));
+            return Directory.Exists(folder) ? Directory.GetFiles(folder, "*", SearchOption.AllDirectories) : new string[0];
+        }
+
+        public static string FindRoot()
+        {
+            var dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "CalvoLin.sln")))
+                dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
+            return dir;
+        }
+
+        public static T WaitFor<T>(Func<T> read, int seconds = 30) where T : class
+        {
+            var deadline = DateTime.Now.AddSeconds(seconds);
+            T value;
+            while ((value = read()) == null && DateTime.Now < deadline)
+                Thread.Sleep(200);
+            return value;
+        }
+
+        public void Dispose()
+        {
+            try { process.Kill(); } catch (Exception) { }
+        }
+    }
+
+    [CollectionDefinition("orderhub")]
+    public class OrderHubCollection : ICollectionFixture<OrderHub>
+    {
+    }
+}
