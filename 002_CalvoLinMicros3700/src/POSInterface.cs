@@ -1162,6 +1162,8 @@ namespace CalvoLin.Micros3700
 						}
 						else
 						{
+							catItem.menu_items.Add(mItem);
+
 							if(!string.IsNullOrWhiteSpace(reqCondSelConnId))
 								itemRequiredCondimentMappings.Add(posId, Convert.ToInt32(reqCondSelConnId.Trim()));
 

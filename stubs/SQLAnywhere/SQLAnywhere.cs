@@ -61,9 +61,13 @@ namespace iAnywhere.Data.SQLAnywhere
             return new SADataReader(inner.ExecuteReader());
         }
 
+        /// <summary>
+        /// Whole numbers that fit come back as Int32, as SQL Anywhere returns count(*).
+        /// </summary>
         public object ExecuteScalar()
         {
-            return inner.ExecuteScalar();
+            var value = inner.ExecuteScalar();
+            return value is long && (long)value >= int.MinValue && (long)value <= int.MaxValue ? (object)(int)(long)value : value;
         }
 
         public void Dispose()

@@ -79,8 +79,44 @@ namespace CalvoLin.Tests
         }
     }
 
+    /// <summary>
+    /// Starts the POS stand-ins (stubs/PosHosts) with a fresh MICROS database, a client certificate
+    /// for SpeedLine in the folder the SpeedLine code reads, and connectionstring.txt next to the
+    /// test assembly, as the service's start lays them next to the service.
+    /// </summary>
+    public class PosHostsRunner : IDisposable
+    {
+        public readonly string Data = Path.Combine(Path.GetTempPath(), "poshosts-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly Process process;
+
+        public PosHostsRunner()
+        {
+            Directory.CreateDirectory(Data);
+            var root = OrderHub.Root;
+            Run("bash", "\"" + Path.Combine(root, "stubs", "PosHosts", "lay-files.sh") + "\" \"" + Data + "\" \"" + AppDomain.CurrentDomain.BaseDirectory + "\" \"" + Environment.CurrentDirectory + "\"");
+            var exe = Path.Combine(root, "stubs", "PosHosts", "bin", "Debug", "net48", "PosHosts.exe");
+            process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" --data \"" + Data + "\" --db \"" + Path.Combine(Data, "micros.db") + "\" --seed \"" + Path.Combine(root, "stubs", "SQLAnywhere", "micros-seed.sql") +
+                "\" --simphony-config \"" + Path.Combine(root, "stubs", "PosHosts", "simphony-config.xml") + "\" --speedline-port 12480 --cert \"" + Path.Combine(Data, "External Source Certificate.pfx") +
+                "\" --positouch-orders \"" + Path.Combine(Data, "orders") + "\" --positouch-confirm \"" + Path.Combine(Data, "confirm") + "\"") { UseShellExecute = false });
+            for (int i = 0; i < 300 && !File.Exists(Path.Combine(Data, "ready")); i++)
+                Thread.Sleep(100);
+            Assert.True(File.Exists(Path.Combine(Data, "ready")), "the POS stand-ins did not start");
+        }
+
+        private static void Run(string file, string arguments)
+        {
+            using (var p = Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false }))
+                p.WaitForExit();
+        }
+
+        public void Dispose()
+        {
+            try { process.Kill(); } catch (Exception) { }
+        }
+    }
+
     [CollectionDefinition("orderhub")]
-    public class OrderHubCollection : ICollectionFixture<OrderHub>
+    public class OrderHubCollection : ICollectionFixture<OrderHub>, ICollectionFixture<PosHostsRunner>
     {
     }
 }
