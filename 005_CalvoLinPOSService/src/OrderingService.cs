@@ -662,15 +662,15 @@ namespace CalvoLin.POSService {
       // get the proper order creator
       IOrderCreator orderCreator = additionalOrderCreators[orderEventArgs.Order.RestaurantId];
 
-      OnFoundOrder(orderEventArgs, orderCreator);
+      OnFoundOrder(orderEventArgs, orderCreator, (SqsOrderFetcher)sender);
     }
 
     private void SecondRestaurantOnFoundOrder(object sender, OrderEventArgs orderEventArgs) {
-      OnFoundOrder(orderEventArgs, secondOrderCreator);
+      OnFoundOrder(orderEventArgs, secondOrderCreator, (SqsOrderFetcher)sender);
     }
 
     private void FetcherOnOnFoundOrder(object sender, OrderEventArgs orderEventArgs) {
-      OnFoundOrder(orderEventArgs, orderCreator);
+      OnFoundOrder(orderEventArgs, orderCreator, (SqsOrderFetcher)sender);
     }
 
     /// <summary>
@@ -678,7 +678,7 @@ namespace CalvoLin.POSService {
     /// creator at all. A failed ProcessOrder leaves the order unmarked. PosId is written back only
     /// after a successful hand-off.
     /// </summary>
-    private void OnFoundOrder(OrderEventArgs orderEventArgs, IOrderCreator orderCreator) {
+    private void OnFoundOrder(OrderEventArgs orderEventArgs, IOrderCreator orderCreator, SqsOrderFetcher fetcher) {
       logger.Debug("Found new order: " + orderEventArgs.Order.Id);
 
       EventLog.WriteEntry("Found new order: " + orderEventArgs.Order.Id);

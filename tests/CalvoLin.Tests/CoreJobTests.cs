@@ -77,7 +77,7 @@ namespace CalvoLin.Tests
         public void MarkingAndFetchingReportTheBackEndsAnswers()
         {
             hub.Post("stub/orders/r2", NewOrder("2001"));
-            var fetcher = new OrderFetcher("r2", "secret2", "pos", false);
+            var fetcher = new OrderFetcher("r2", "secret1", "pos", false);
             var markErrors = new List<string>();
             var fetchErrors = new List<string>();
             fetcher.OnMarkError += (s, e) => markErrors.Add(e.Order.Id);
@@ -157,7 +157,7 @@ namespace CalvoLin.Tests
         [Fact]
         public void EveryPosMenuUploaderMethodLandsAtTheBackEnd()
         {
-            var uploader = new PosMenuUploader("r2", "secret2");
+            var uploader = new PosMenuUploader("r2", "secret1");
             var menu = new List<PosMenuCategory>() { new PosMenuCategory() { id = "1", name = "Pizza" } };
             menu[0].AddItem("101", "Cheese Pizza", "9.99", false);
             uploader.UploadData("posemployees", new[] { new PosUser() { id = "7", username = "ann" } });
