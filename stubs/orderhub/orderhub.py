@@ -29,6 +29,7 @@ BUCKET = "orderhub-menus"
 app = Flask(__name__)
 state = {"restaurants": {}, "completed": set(), "queues": {}, "counter": 0}
 lock = threading.Lock()
+queue_lock = threading.Lock()  # queue creation and order placement, so each order is queued once
 args = None
 
 
@@ -138,14 +139,14 @@ def queue(rid):
     device = request.args.get("device") or "device"
     sqs, _ = aws()
     name = "orders-%s-%s" % (rid, "".join(c for c in device if c.isalnum() or c in "-_")[:40])
-    with lock:
+    with queue_lock:
         url = state["queues"].setdefault(rid, {}).get(name)
-    if url is None:
-        url = sqs.create_queue(QueueName=name, Attributes={"VisibilityTimeout": "120"})["QueueUrl"]
-        state["queues"][rid][name] = url
-        for o in r["orders"]:
-            if str(o["id"]) not in state["completed"]:
-                sqs.send_message(QueueUrl=url, MessageBody=json.dumps(o))
+        if url is None:
+            url = sqs.create_queue(QueueName=name, Attributes={"VisibilityTimeout": "120"})["QueueUrl"]
+            for o in r["orders"]:
+                if str(o["id"]) not in state["completed"]:
+                    sqs.send_message(QueueUrl=url, MessageBody=json.dumps(o))
+            state["queues"][rid][name] = url
     record("queues", rid, "%s type=%s device=%s" % (name, request.args.get("type"), device))
     return Response(json.dumps({"queue_url": url, "region": REGION, "access_key": "stub", "secret_key": "stub"}),
                     mimetype="application/json")
@@ -181,8 +182,9 @@ def place_order(rid):
         return "Unknown restaurant", 404
     order = request.get_json(force=True)
     order.setdefault("restaurant", rid)
-    r["orders"].append(order)
-    queue_order(rid, order)
+    with queue_lock:
+        r["orders"].append(order)
+        queue_order(rid, order)
     record("placed", str(order["id"]), rid)
     return "Success"
 

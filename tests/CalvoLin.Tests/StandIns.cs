@@ -26,7 +26,8 @@ namespace CalvoLin.Tests
                 RedirectStandardError = true,
                 RedirectStandardOutput = true
             });
-            process.ErrorDataReceived += (s, e) => { };
+            var log = Path.Combine(Path.GetTempPath(), Path.GetFileName(Data) + ".log");
+            process.ErrorDataReceived += (s, e) => { lock (process) File.AppendAllText(log, e.Data + "\n"); };
             process.OutputDataReceived += (s, e) => { };
             process.BeginErrorReadLine();
             process.BeginOutputReadLine();
@@ -92,6 +93,8 @@ namespace CalvoLin.Tests
         public PosHostsRunner()
         {
             Directory.CreateDirectory(Data);
+            // The service points the working folder at its own, where the SpeedLine key folder lies.
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             var root = OrderHub.Root;
             Run("bash", "\"" + Path.Combine(root, "stubs", "PosHosts", "lay-files.sh") + "\" \"" + Data + "\" \"" + AppDomain.CurrentDomain.BaseDirectory + "\" \"" + Environment.CurrentDirectory + "\"");
             var exe = Path.Combine(root, "stubs", "PosHosts", "bin", "Debug", "net48", "PosHosts.exe");

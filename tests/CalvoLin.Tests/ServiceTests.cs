@@ -1,0 +1,119 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using CalvoLin.POSService;
+using Xunit;
+
+namespace CalvoLin.Tests
+{
+    [Collection("orderhub")]
+    public class ServiceTests
+    {
+        private readonly OrderHub hub;
+
+        public ServiceTests(OrderHub hub, PosHostsRunner pos)
+        {
+            this.hub = hub;
+        }
+
+        /// <summary>
+        /// Runs the service's own start and stop, as the service manager does.
+        /// </summary>
+        private class Service : OrderingService
+        {
+            public Service(string settings)
+            {
+                File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "settings.js"), settings);
+                OnStart(new string[0]);
+            }
+
+            public void Stop()
+            {
+                OnStop();
+            }
+        }
+
+        private static string NewOrder(string id, bool test = false)
+        {
+            return "{\"id\": \"" + id + "\", \"type\": \"takeout\", \"customer_name\": \"Test " + id + "\", \"subtotal\": 5, \"total_amount\": 5.4, \"due_timestamp\": 0, \"test\": " + (test ? "true" : "false") +
+                ", \"items\": [{\"name\": \"Soup\", \"quantity\": 1, \"pos\": \"105\", \"price\": 5, \"total_price\": 5, \"options\": []}]}";
+        }
+
+        private static string Folder()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        [Fact]
+        public void OrdersAreMarkedOnlyWhenTheyReachThePos()
+        {
+            var noCreator = new Service("{\"RestaurantId\": \"r2\", \"Secret\": \"secret1\", \"DisableAutoUpdates\": true}");
+            hub.Post("stub/orders/r2", NewOrder("2101"));
+            Assert.NotNull(OrderHub.WaitFor(() => hub.Read("completes", "2101")));
+            noCreator.Stop();
+
+            var speedLine = new Service("{\"RestaurantId\": \"r6\", \"Secret\": \"secret6\", \"DisableAutoUpdates\": true}");
+            hub.Post("stub/orders/r6", NewOrder("6101"));
+            Assert.NotNull(OrderHub.WaitFor(() => hub.Read("set_id", "6101")));
+            Assert.NotNull(hub.Read("completes", "6101"));
+            speedLine.Stop();
+
+            var failing = new Service("{\"RestaurantId\": \"r8\", \"Secret\": \"secret8\", \"DisableAutoUpdates\": true, \"OrdersPath\": \"/nonexistent/orders\"}");
+            hub.Post("stub/orders/r8", NewOrder("8101"));
+            Assert.NotNull(OrderHub.WaitFor(() => hub.Read("requests.log").Contains("/admin/api/pos/order/8101") ? "" : null));
+            Thread.Sleep(2000);
+            failing.Stop();
+            Assert.Null(hub.Read("completes", "8101"));
+
+            var invalid = new Service("{\"RestaurantId\": \"r2\", \"DisableAutoUpdates\": true}");
+            hub.Post("stub/orders/r2", NewOrder("2102"));
+            Thread.Sleep(3000);
+            invalid.Stop();
+            Assert.Null(hub.Read("completes", "2102"));
+        }
+
+        [Fact]
+        public void PrintOrderPrintsOnEveryPrinterSetButNotTestOrders()
+        {
+            var folder = Folder();
+            var service = new Service("{\"RestaurantId\": \"r2\", \"Secret\": \"secret1\", \"DisableAutoUpdates\": true, \"Copies\": 2, \"PrinterName\": \"" + folder + "/first\", \"SecondPrinterName\": \"" + folder + "/second\", " +
+                "\"FirstHeaderCommands\": \"<start>\", \"SerialPrinterPort1\": \" " + folder + "/serial \"}");
+            hub.Post("stub/orders/r2", NewOrder("2201", true));
+            hub.Post("stub/orders/r2", NewOrder("2202"));
+            Assert.NotNull(OrderHub.WaitFor(() => File.Exists(Path.Combine(folder, "serial")) ? "" : null, 60));
+            Thread.Sleep(1000);
+            service.Stop();
+            Assert.Equal(2, File.ReadAllText(Path.Combine(folder, "first")).Split(new[] { "<start>Order 2202" }, StringSplitOptions.None).Length - 1);
+            Assert.Equal(2, File.ReadAllText(Path.Combine(folder, "second")).Split(new[] { "Order 2202" }, StringSplitOptions.None).Length - 1);
+            Assert.Equal(2, File.ReadAllText(Path.Combine(folder, "serial")).Split(new[] { "Order 2202" }, StringSplitOptions.None).Length - 1);
+            Assert.DoesNotContain("2201", File.ReadAllText(Path.Combine(folder, "first")));
+        }
+
+        /// <summary>
+        /// Moves a new menu.txt into the folder, as a finished export arrives.
+        /// </summary>
+        private static void Drop(string folder, string text)
+        {
+            var file = Path.Combine(Folder(), "menu.txt");
+            File.WriteAllText(file, text);
+            File.Move(file, Path.Combine(folder, "menu.txt"));
+        }
+
+        [Fact]
+        public void DroppedMenuFilesAreUploadedAndMovedToProcessed()
+        {
+            var menu = Folder();
+            var service = new Service("{\"RestaurantId\": \"r2\", \"Secret\": \"secret1\", \"DisableAutoUpdates\": true, \"MenuPath\": \"" + menu + "\"}");
+            Drop(menu, "first menu");
+            Assert.NotNull(OrderHub.WaitFor(() => File.Exists(Path.Combine(menu, "Processed", "menu.txt")) ? "" : null, 40));
+            Drop(menu, "second menu");
+            Assert.NotNull(OrderHub.WaitFor(() => File.Exists(Path.Combine(menu, "Processed", "menu (1).txt")) ? "" : null, 40));
+            service.Stop();
+            Assert.Equal("second menu", File.ReadAllText(Path.Combine(menu, "Processed", "menu (1).txt")));
+            Assert.Contains(hub.Files("s3", "orderhub-menus", "r2"), f => File.ReadAllText(f) == "first menu");
+        }
+    }
+}
