@@ -5,9 +5,8 @@
 #   bash stubs/start.sh stop     stop them all
 # The service reads settings.js next to its exe (written here once, then yours to edit: the service
 # reloads it); its event log is written to run/eventlog, the back end's records to run/orderhub and
-# the POS stand-ins' to run/poshosts. Change a restaurant's POS type with
-#   curl -X POST -d '{"pos_type": "focus"}' http://127.0.0.1:5050/stub/restaurants/r1
-# and restart.
+# the POS stand-ins' to run/poshosts. To try another POS type, set RestaurantId/Secret in settings.js
+# to one of r4-r9 of stubs/orderhub/restaurants.json; the service reloads it.
 set -e
 root="$(cd "$(dirname "$0")/.." && pwd)"
 run="$root/run"

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Threading;
-using Amazon;
 using Amazon.Runtime;
 using Amazon.SQS;
 using Amazon.SQS.Model;
@@ -16,7 +15,7 @@ namespace CalvoLin.Core
     /// message is one order; it is deleted when the order is marked processed, so an order that is
     /// not processed arrives again once its message becomes visible again.
     /// </summary>
-    public class SqsOrderFetcher : IDisposable
+    public class SqsOrderFetcher
     {
         private static Logger logger = LogManager.GetCurrentClassLogger();
         public event EventHandler<OrderEventArgs> OnFoundOrder;
@@ -139,11 +138,6 @@ namespace CalvoLin.Core
         {
             if (OnMessage != null)
                 OnMessage(this, new OrderCreationEventArgs(message));
-        }
-
-        public void Dispose()
-        {
-            StopProcessing();
         }
     }
 }

@@ -63,8 +63,6 @@ namespace PosHosts
                         .Concat(new[] { Soap.Write(call, "pTotalsResponse", new SimphonyPosApi_TotalsResponse() { OperationalResult = Success() }) }).ToArray());
                 case "GetConfigurationInfoEx":
                     return Soap.Response(call, Soap.Write(call, "configInfoResponse", Configuration(Soap.Read<SimphonyPosApi_ConfigInfoRequest>(call, "configInfoRequest"))));
-                case "GetOpenChecks":
-                case "GetOpenChecksEx":
                 case "GetOpenChecksByRVC":
                     SimphonyPosApi_CheckSummary[] summaries;
                     lock (openChecks)

@@ -189,13 +189,6 @@ def place_order(rid):
     return "Success"
 
 
-@app.route("/stub/restaurants/<rid>", methods=["POST"])
-def change_restaurant(rid):
-    """Changes a restaurant's fields (pos_type, pos_settings, ...) for the next start of the service."""
-    state["restaurants"][rid].update(request.get_json(force=True))
-    return "Success"
-
-
 def main():
     global args
     p = argparse.ArgumentParser()

@@ -22,7 +22,7 @@ namespace CalvoLin.POS.FileWriter
             {
                 var xml = OrderCreatorUtilities.GetOrderData(order, Settings.Instance.GetSecret(order.RestaurantId));
                 xml = new FocusXmlCleaner().CleanFocusXml(xml);
-                var path = Path.Combine(OrdersPath(order.RestaurantId), order.Id + ".xml");
+                var path = Path.Combine(RestaurantFolder(order.RestaurantId, s => s.OrdersPath, Settings.Instance.OrdersPath), order.Id + ".xml");
                 File.WriteAllText(path, xml);
                 if (OnMessage != null)
                     OnMessage(this, new OrderCreationEventArgs("Order " + order.Id + " written to " + path));
@@ -38,16 +38,16 @@ namespace CalvoLin.POS.FileWriter
         }
 
         /// <summary>
-        /// An additional restaurant's own orders folder, else the main one.
+        /// An additional restaurant's own folder (orders or confirm), else the main one.
         /// </summary>
-        internal static string OrdersPath(string restaurantId)
+        internal static string RestaurantFolder(string restaurantId, Func<AdditionalRestaurantSettings, string> folder, string mainFolder)
         {
             AdditionalRestaurantSettings additional;
             if (restaurantId != null && Settings.Instance.AdditionalRestaurantSettingsMap != null
                 && Settings.Instance.AdditionalRestaurantSettingsMap.TryGetValue(restaurantId, out additional)
-                && !string.IsNullOrWhiteSpace(additional.OrdersPath))
-                return additional.OrdersPath;
-            return Settings.Instance.OrdersPath;
+                && !string.IsNullOrWhiteSpace(folder(additional)))
+                return folder(additional);
+            return mainFolder;
         }
     }
 }

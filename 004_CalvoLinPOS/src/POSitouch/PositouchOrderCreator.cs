@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using CalvoLin.Core;
+using CalvoLin.POS.FileWriter;
 using NLog;
 
 namespace CalvoLin.POS.POSitouch
@@ -26,17 +27,12 @@ namespace CalvoLin.POS.POSitouch
         {
             var settings = CalvoLin.POS.Settings.Instance;
             var secret = settings.GetSecret(order.RestaurantId);
-            string confirmPath = settings.ConfirmPath;
-            AdditionalRestaurantSettings additional;
-            if (order.RestaurantId != null && settings.AdditionalRestaurantSettingsMap != null
-                && settings.AdditionalRestaurantSettingsMap.TryGetValue(order.RestaurantId, out additional)
-                && !string.IsNullOrWhiteSpace(additional.ConfirmPath))
-                confirmPath = additional.ConfirmPath;
+            var confirmPath = FileOrderWriter.RestaurantFolder(order.RestaurantId, s => s.ConfirmPath, settings.ConfirmPath);
 
             try
             {
                 var data = OrderCreatorUtilities.GetOrderData(order, secret);
-                var path = Path.Combine(FileWriter.FileOrderWriter.OrdersPath(order.RestaurantId), order.Id + ".xml");
+                var path = Path.Combine(FileOrderWriter.RestaurantFolder(order.RestaurantId, s => s.OrdersPath, settings.OrdersPath), order.Id + ".xml");
                 File.WriteAllText(path, data);
                 Message("Order " + order.Id + " written to " + path);
             }
