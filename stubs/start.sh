@@ -31,7 +31,7 @@ echo $! > "$run/orderhub.pid"
 bash "$root/stubs/PosHosts/lay-files.sh" "$run/poshosts" "$exe" "$exe"
 mono "$root/stubs/PosHosts/bin/Debug/net48/PosHosts.exe" --data "$run/poshosts" --db "$run/poshosts/micros.db" \
   --seed "$root/stubs/SQLAnywhere/micros-seed.sql" --simphony-config "$root/stubs/PosHosts/simphony-config.xml" \
-  --speedline-port 12480 --cert "$run/poshosts/External Source Certificate.pfx" \
+  --speedline-port 12480 --cert "$run/poshosts/External Source Certificate.pfx" --speedline-data "$root/stubs/PosHosts/speedline-data.xml" \
   --positouch-orders "$run/orders" --positouch-confirm "$run/confirm" > "$run/poshosts.log" 2>&1 &
 echo $! > "$run/poshosts.pid"
 for i in $(seq 1 100); do [ -f "$run/orderhub/ready" ] && [ -f "$run/poshosts/ready" ] && break; sleep 0.2; done

@@ -1,3 +1,5 @@
+// Stand-in for the POSitouch order interface (a POS): takes each order file dropped in the orders folder,
+// numbers it as a check and answers with a confirmation file of the same name (.txt) in the confirm folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -5,10 +7,6 @@ using System.Threading;
 
 namespace PosHosts
 {
-    /// <summary>
-    /// The POSitouch order interface: takes each order file dropped in the orders folder, numbers it
-    /// as a check and answers with a confirmation file of the same name (.txt) in the confirm folder.
-    /// </summary>
     class PositouchHost
     {
         private readonly string ordersPath, confirmPath;

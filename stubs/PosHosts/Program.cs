@@ -2,8 +2,8 @@
 // RES POS API, the MICROS Simphony EGateway, the SpeedLine external source port and a POSitouch
 // folder watcher. Each numbers the checks it gets, records every request under the data folder and
 // answers from that state.
-//   mono PosHosts.exe --data DIR [--db micros.db] [--seed micros-seed.sql] [--res-url URL]
-//     [--simphony-url URL] [--simphony-config FILE] [--speedline-port N --cert PFX]
+//   mono PosHosts.exe --data DIR [--db micros.db] [--seed micros-seed.sql] [--simphony-config FILE]
+//     [--speedline-port N --cert PFX --speedline-data speedline-data.xml]
 //     [--positouch-orders DIR --positouch-confirm DIR]
 using System;
 using System.Collections.Generic;
@@ -27,12 +27,11 @@ namespace PosHosts
             Directory.CreateDirectory(Data);
 
             if (options.TryGetValue("db", out value))
-                new ResHost(value, options.ContainsKey("seed") ? options["seed"] : null,
-                    options.ContainsKey("res-url") ? options["res-url"] : "http://127.0.0.1:80/resposapiweb/").Start();
+                new ResHost(value, options.ContainsKey("seed") ? options["seed"] : null).Start();
             if (options.TryGetValue("simphony-config", out value))
-                new SimphonyHost(value, options.ContainsKey("simphony-url") ? options["simphony-url"] : "http://127.0.0.1:8080/EGateway/").Start();
+                new SimphonyHost(value).Start();
             if (options.TryGetValue("speedline-port", out value))
-                new SpeedLineHost(int.Parse(value), options["cert"]).Start();
+                new SpeedLineHost(int.Parse(value), options["cert"], options["speedline-data"]).Start();
             if (options.TryGetValue("positouch-orders", out value))
                 new PositouchHost(value, options["positouch-confirm"]).Start();
 

@@ -1,3 +1,6 @@
+// Stand-in for the MICROS 3700 RES POS API (a POS server): posts checks into the same SQLite database
+// the SQL Anywhere stand-in reads, so the check queries find them. Tenders become 'T' details of the
+// check; closing a check is left to the POS (the database).
 using System;
 using System.Globalization;
 using System.IO;
@@ -8,18 +11,13 @@ using Mono.Data.Sqlite;
 
 namespace PosHosts
 {
-    /// <summary>
-    /// The MICROS 3700 RES POS API: posts checks into the same SQLite database the SQL Anywhere
-    /// stand-in reads, so the check queries find them. Tenders become 'T' details of the check;
-    /// closing a check is left to the POS (the database).
-    /// </summary>
     class ResHost
     {
         private readonly string connectionString;
         private readonly Soap soap;
         private readonly object dbLock = new object();
 
-        public ResHost(string db, string seed, string url)
+        public ResHost(string db, string seed)
         {
             if (!File.Exists(db) && seed != null)
             {
@@ -28,7 +26,7 @@ namespace PosHosts
                     cmd.ExecuteNonQuery();
             }
             connectionString = "Data Source=" + db;
-            soap = new Soap(url, "res", Handle);
+            soap = new Soap("http://127.0.0.1:80/resposapiweb/", "res", Handle);
         }
 
         public void Start()
@@ -58,14 +56,8 @@ namespace PosHosts
             switch (call.Name.LocalName)
             {
                 case "PostTransaction":
-                case "PostTransactionEx":
                 case "AddToExistingCheck":
-                case "AddToExistingCheckEx":
                     return Post(call);
-                case "CheckPrintJobStatus":
-                    var ids = Soap.Read<int[]>(call, "ppJobIdList") ?? new int[0];
-                    var statuses = ids.Select(i => new ResPrintAPI_PrintJobStatus() { Status = ResPrintAPI_Status.JobComplete, StatusMsg = "Printed job " + i }).ToArray();
-                    return Soap.Response(call, Soap.Write(call, "ppJobIdList", ids), Soap.Write(call, "ppJobStatusList", statuses));
                 default:
                     throw new NotSupportedException(call.Name.LocalName + " is not served by this stand-in");
             }
@@ -77,7 +69,7 @@ namespace PosHosts
             var items = Soap.Read<ResPosAPI_MenuItem[]>(call, "ppMenuItems") ?? new ResPosAPI_MenuItem[0];
             var serviceCharge = Soap.Read<ResPosAPI_SvcCharge>(call, "pServiceChg");
             var discount = Soap.Read<ResPosAPI_Discount>(call, "pSubTotalDiscount");
-            var tender = call.Name.LocalName.EndsWith("Ex") ? Soap.Read<ResPosAPI_TmedDetailItemEx>(call, "pTmedDetail")?.TmedObjectNum ?? 0 : Soap.Read<ResPosAPI_TmedDetailItem>(call, "pTmedDetail")?.TmedObjectNum ?? 0;
+            var tender = Soap.Read<ResPosAPI_TmedDetailItem>(call, "pTmedDetail")?.TmedObjectNum ?? 0;
             var tenderAmount = call.Descendants(call.Name.Namespace + "TmedPartialPayment").Select(e => Amount(e.Value)).FirstOrDefault();
             var isNew = call.Name.LocalName.StartsWith("Post");
 

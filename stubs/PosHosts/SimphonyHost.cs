@@ -1,3 +1,6 @@
+// Stand-in for the MICROS Simphony EGateway (a POS server): numbers the checks posted to it, keeps them
+// open, and answers configuration requests from a data file (one element a configuration type, holding
+// its records), a page of MaxRecordCount records from StartIndex at a time.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,11 +10,6 @@ using CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference;
 
 namespace PosHosts
 {
-    /// <summary>
-    /// The MICROS Simphony EGateway: numbers the checks posted to it, keeps them open, and answers
-    /// configuration requests from a data file (one element a configuration type, holding its
-    /// records), a page of MaxRecordCount records from StartIndex at a time.
-    /// </summary>
     class SimphonyHost
     {
         private readonly XElement config;
@@ -19,10 +17,10 @@ namespace PosHosts
         private readonly List<int> openChecks = new List<int>();
         private int lastCheck;
 
-        public SimphonyHost(string configFile, string url)
+        public SimphonyHost(string configFile)
         {
             config = XElement.Load(configFile);
-            soap = new Soap(url, "simphony", Handle);
+            soap = new Soap("http://127.0.0.1:8080/EGateway/", "simphony", Handle);
         }
 
         public void Start()
@@ -58,9 +56,6 @@ namespace PosHosts
                         .Concat(Soap.Echo(call, "ppMenuItems", "ppComboMeals", "pServiceChg", "pSubTotalDiscount", "pTmedDetail"))
                         .Concat(new[] { Soap.Write(call, "pTotalsResponse", new SimphonyPosApi_TotalsResponse() { OperationalResult = Success() }) })
                         .Concat(Soap.Echo(call, "ppCheckPrintLines", "ppVoucherOutput")).ToArray());
-                case "CalculateTransactionTotals":
-                    return Soap.Response(call, Soap.Echo(call, "ppMenuItems", "ppComboMeals", "pSvcCharge", "pSubtotalDiscount")
-                        .Concat(new[] { Soap.Write(call, "pTotalsResponse", new SimphonyPosApi_TotalsResponse() { OperationalResult = Success() }) }).ToArray());
                 case "GetConfigurationInfoEx":
                     return Soap.Response(call, Soap.Write(call, "configInfoResponse", Configuration(Soap.Read<SimphonyPosApi_ConfigInfoRequest>(call, "configInfoRequest"))));
                 case "GetOpenChecksByRVC":

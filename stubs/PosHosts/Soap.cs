@@ -1,3 +1,6 @@
+// Part of the POS stand-ins: a SOAP 1.1 endpoint on HttpListener that hands each call's wrapper element
+// to the host and sends back the response wrapper it builds. Parameters are read and written with
+// XmlSerializer and the project's own generated types.
 using System;
 using System.IO;
 using System.Linq;
@@ -9,11 +12,6 @@ using System.Xml.Serialization;
 
 namespace PosHosts
 {
-    /// <summary>
-    /// A SOAP 1.1 endpoint on HttpListener: hands each call's wrapper element to the host and sends
-    /// back the response wrapper it builds. Parameters are read and written with XmlSerializer and
-    /// the project's own generated types.
-    /// </summary>
     class Soap
     {
         static readonly XNamespace Envelope = "http://schemas.xmlsoap.org/soap/envelope/";

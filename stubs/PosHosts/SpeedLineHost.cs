@@ -1,3 +1,7 @@
+// Stand-in for the SpeedLine external source port (a POS server): TLS with a client certificate, one
+// XML message in and one reply out, after which it closes the connection. Orders are numbered; the menu
+// and the default quoted times come from its data file (speedline-data.xml), read at start; the data
+// folder's speedline-quoted-times.xml (a StoreInfoResponseMessage), where present, gives the quoted times.
 using System;
 using System.IO;
 using System.Net;
@@ -11,19 +15,16 @@ using System.Xml.Linq;
 
 namespace PosHosts
 {
-    /// <summary>
-    /// The SpeedLine external source port: TLS with a client certificate, one XML message in and one
-    /// reply out, ending with "&lt;EOF&gt;". Orders are numbered; StoreInfo quotes the lead times in
-    /// the data folder's speedline-quoted-times.txt ("stPickUp=20" a line), else 20 and 45 minutes.
-    /// </summary>
     class SpeedLineHost
     {
         private readonly TcpListener listener;
         private readonly X509Certificate2 certificate;
+        private readonly XElement data;
         private int lastOrder;
 
-        public SpeedLineHost(int port, string certificateFile)
+        public SpeedLineHost(int port, string certificateFile, string dataFile)
         {
+            data = XElement.Load(dataFile);
             listener = new TcpListener(IPAddress.Loopback, port);
             certificate = new X509Certificate2(certificateFile);
         }
@@ -61,7 +62,7 @@ namespace PosHosts
                         try { message = XElement.Parse(text.ToString()); } catch (Exception) { }
                     }
                     Program.Record("speedline", message.Name.LocalName + ".xml", text.ToString());
-                    var reply = Encoding.UTF8.GetBytes(Reply(message).ToString() + "<EOF>");
+                    var reply = Encoding.UTF8.GetBytes(Reply(message).ToString());
                     ssl.Write(reply, 0, reply.Length);
                     ssl.Flush();
                 }
@@ -74,24 +75,13 @@ namespace PosHosts
 
         private XElement Reply(XElement message)
         {
+            var file = Path.Combine(Program.Data, "speedline-quoted-times.xml");
             switch (message.Name.LocalName)
             {
                 case "MenuInfoRequestMessage":
-                    return new XElement("MenuInfoResponseMessage",
-                        new XElement("Category", new XElement("Name", "Pizza"),
-                            new XElement("Item", new XElement("ID", "101"), new XElement("Name", "Cheese Pizza"), new XElement("Price", "10.00")),
-                            new XElement("Item", new XElement("ID", "103"), new XElement("Name", "Salad"), new XElement("Price", "9.00"))));
+                    return data.Element("MenuInfoResponseMessage");
                 case "StoreInfoRequestMessage":
-                    var reply = new XElement("StoreInfoResponseMessage");
-                    var file = Path.Combine(Program.Data, "speedline-quoted-times.txt");
-                    var times = File.Exists(file) ? File.ReadAllLines(file) : new[] { "stPickUp=20", "stDelivery=45" };
-                    foreach (var line in times)
-                    {
-                        var parts = line.Split('=');
-                        if (parts.Length == 2)
-                            reply.Add(new XElement("QuotedTime", new XElement("OrderServiceType", parts[0].Trim()), new XElement("Minutes", parts[1].Trim())));
-                    }
-                    return reply;
+                    return File.Exists(file) ? XElement.Load(file) : data.Element("StoreInfoResponseMessage");
                 default:
                     return new XElement("OrderResponseMessage", new XElement("OrderID", Interlocked.Increment(ref lastOrder)));
             }

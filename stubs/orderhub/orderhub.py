@@ -12,6 +12,7 @@ POST /stub/orders/<rid> with an order JSON places a new order and queues it for 
   python3 orderhub.py --port 5050 --data DIR [--restaurants restaurants.json]
 """
 import argparse, io, json, os, sys, threading, time
+import xml.etree.ElementTree as ET
 
 try:
     import flask_cors  # noqa: F401  moto's server imports it
@@ -108,8 +109,37 @@ def pos_order(oid):
     r, o = find_order(oid)
     if r is None or request.args.get("secret") != r["secret"]:
         return "Invalid API Secret"
-    text = o.get("pos_text") or r.get("pos_order_template", "")
-    return text.replace("{id}", str(oid)).replace("{short_id}", str(o.get("short_id", "")))
+    return positouch_text(o) if r["pos_type"] == "positouch" else order_xml(o, *XML_TAGS.get(r["pos_type"], XML_TAGS["focus"]))
+
+
+# The order as the POS's own format names it: root, order id, item's pos id, option's pos id.
+# Focus XML serves every type that has no format of its own.
+XML_TAGS = {"focus": ("Order", "OrderId", "MenuItemPLU", "PLU"),
+            "speedline": ("OrderRequestMessage", "ExternalOrderID", "ID", "ID")}
+
+
+def order_xml(o, root_tag, id_tag, item_tag, option_tag):
+    root = ET.Element(root_tag)
+    ET.SubElement(root, id_tag).text = str(o["id"])
+    for i in o.get("items", []):
+        item = ET.SubElement(root, "Item")
+        for tag, key in ((item_tag, "pos"), ("Quantity", "quantity"), ("Name", "name"), ("Note", "notes")):
+            ET.SubElement(item, tag).text = str(i.get(key) or "")
+        for op in i.get("options", []):
+            modifier = ET.SubElement(item, "Modifier")
+            ET.SubElement(modifier, option_tag).text = str(op.get("pos") or "")
+            ET.SubElement(modifier, "Name").text = str(op.get("name") or "")
+    return ET.tostring(root, encoding="unicode")
+
+
+def positouch_text(o):
+    lines = ["ORDER %s" % o["id"]]
+    for i in o.get("items", []):
+        lines.append("ITEM %s %s %s" % (i.get("quantity"), i.get("pos"), i.get("name")))
+        lines += ["  OPTION %s %s" % (op.get("pos"), op.get("name")) for op in i.get("options", [])]
+        if i.get("notes"):
+            lines.append("  NOTE %s" % i["notes"])
+    return "\n".join(lines) + "\n"
 
 
 @app.route("/admin/api/pos/confirm/<oid>", methods=["POST"])

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Xml.Linq;
 using CalvoLin.Core;
 using CalvoLin.Micros3700;
 using CalvoLin.MicrosSimphony;
@@ -10,6 +11,7 @@ using CalvoLin.POS.Aldelo;
 using CalvoLin.POS.FileWriter;
 using CalvoLin.POS.POSitouch;
 using CalvoLin.POS.SpeedLine;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -36,9 +38,13 @@ namespace CalvoLin.Tests
             Settings.Load();
         }
 
+        /// <summary>
+        /// Places an order of 2 x Pizza (101) with Mushrooms (201) and Onion-Sub, noted "cut in squares".
+        /// </summary>
         private Order Place(string restaurantId, string id)
         {
-            hub.Post("stub/orders/" + restaurantId, "{\"id\": \"" + id + "\", \"type\": \"takeout\", \"customer_name\": \"Test\", \"subtotal\": 5, \"total_amount\": 5.4, \"due_timestamp\": 0, \"items\": []}");
+            hub.Post("stub/orders/" + restaurantId, "{\"id\": \"" + id + "\", \"type\": \"takeout\", \"customer_name\": \"Test\", \"subtotal\": 5, \"total_amount\": 5.4, \"due_timestamp\": 0, " +
+                "\"items\": [{\"name\": \"Pizza\", \"quantity\": 2, \"pos\": \"101\", \"price\": 2.5, \"total_price\": 5, \"notes\": \"cut in squares\", \"options\": [{\"name\": \"Mushrooms\", \"pos\": \"201\"}, {\"name\": \"No Onion\", \"pos\": \"Onion-Sub\"}]}]}");
             return OrderFetcher.GetPendingOrders(restaurantId, "secret" + restaurantId.Substring(1)).Single(o => o.Id == id);
         }
 
@@ -60,8 +66,8 @@ namespace CalvoLin.Tests
             Assert.Equal(new[] { "8001.xml", "8002.xml" }, Directory.GetFiles(orders).Select(Path.GetFileName).OrderBy(f => f));
             var xml = File.ReadAllText(Path.Combine(orders, "8002.xml"));
             Assert.Contains("<OrderId>8002</OrderId>", xml);
-            Assert.Contains("<PLU>Cheese</PLU>", xml);
-            Assert.DoesNotContain("Onion-Sub", xml);
+            Assert.Equal(new[] { "201" }, XElement.Parse(xml).Descendants("PLU").Select(p => p.Value));
+            Assert.Equal("101", XElement.Parse(xml).Element("Item").Element("MenuItemPLU").Value);
         }
 
         [Fact]
@@ -70,7 +76,7 @@ namespace CalvoLin.Tests
             UseSettings("{\"RestaurantId\": \"r7\", \"Secret\": \"secret7\", \"OrdersPath\": \"" + Path.Combine(pos.Data, "orders") + "\", \"ConfirmPath\": \"" + Path.Combine(pos.Data, "confirm") + "\"}");
             var creator = (PositouchOrderCreator)PosFactory.GetOrderCreator("r7", "secret7");
             Assert.True(creator.ProcessOrder(Place("r7", "7001")));
-            Assert.Equal("ORDER 7001\nITEM 101 Cheese Pizza\n", File.ReadAllText(Directory.GetFiles(Path.Combine(pos.Data, "positouch"), "*7001.xml").Single()));
+            Assert.Equal("ORDER 7001\nITEM 2 101 Pizza\n  OPTION 201 Mushrooms\n  OPTION Onion-Sub No Onion\n  NOTE cut in squares\n", File.ReadAllText(Directory.GetFiles(Path.Combine(pos.Data, "positouch"), "*7001.xml").Single()));
             Assert.StartsWith(" Order 7001 accepted as check", hub.Read("confirm", "7001"));
 
             var menu = NewFolder();
@@ -99,19 +105,22 @@ namespace CalvoLin.Tests
             var order = Place("r6", "6001");
             Assert.True(creator.ProcessOrder(order));
             Assert.NotNull(order.PosId);
-            Assert.Contains(Directory.GetFiles(Path.Combine(pos.Data, "speedline"), "*-OrderRequestMessage.xml"), f => File.ReadAllText(f).Contains("<ExternalOrderID>6001</ExternalOrderID>"));
+            var sent = Directory.GetFiles(Path.Combine(pos.Data, "speedline"), "*-OrderRequestMessage.xml").Select(f => XElement.Parse(File.ReadAllText(f))).Single(x => x.Element("ExternalOrderID").Value == "6001");
+            Assert.Equal(new[] { "101", "201", "Onion-Sub" }, sent.Descendants("ID").Select(e => e.Value));
 
             var updater = (SpeedLineDataUpdater)PosFactory.GetDataUpdater("r6", "secret6");
             updater.UpdatePosData();
-            Assert.Contains("Cheese Pizza", File.ReadAllText(hub.Files("uploads", "r6").Single(f => Path.GetFileName(f).StartsWith("menu-"))));
+            var menu = JsonConvert.DeserializeObject<string>(File.ReadAllText(hub.Files("uploads", "r6").Single(f => Path.GetFileName(f).StartsWith("menu-"))));
+            Assert.True(XNode.DeepEquals(XElement.Load(Path.Combine(OrderHub.Root, "stubs", "PosHosts", "speedline-data.xml")).Element("MenuInfoResponseMessage"), XElement.Parse(menu)));
 
             Func<string[]> ops = () => hub.Files("uploads", "r6").Where(f => Path.GetFileName(f).StartsWith("ops-")).OrderBy(f => f.Length).ThenBy(f => f).Select(File.ReadAllText).ToArray();
             updater.UpdateFrequentData();
             updater.UpdateFrequentData();
             Assert.Equal(new[] { "{\"lead\":20,\"delivery_lead\":25}" }, ops());
-            File.WriteAllText(Path.Combine(pos.Data, "speedline-quoted-times.txt"), "stPickUp=30\nstDelivery=20");
+            File.WriteAllText(Path.Combine(pos.Data, "speedline-quoted-times.xml"), "<StoreInfoResponseMessage><QuotedTime><OrderServiceType>stPickUp</OrderServiceType><Minutes>30</Minutes></QuotedTime>" +
+                "<QuotedTime><OrderServiceType>stDelivery</OrderServiceType><Minutes>20</Minutes></QuotedTime></StoreInfoResponseMessage>");
             updater.UpdateFrequentData();
-            File.Delete(Path.Combine(pos.Data, "speedline-quoted-times.txt"));
+            File.Delete(Path.Combine(pos.Data, "speedline-quoted-times.xml"));
             Assert.Equal(new[] { "{\"lead\":20,\"delivery_lead\":25}", "{\"lead\":30,\"delivery_lead\":15}" }, ops());
         }
 

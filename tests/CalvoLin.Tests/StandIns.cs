@@ -99,7 +99,7 @@ namespace CalvoLin.Tests
             Run("bash", "\"" + Path.Combine(root, "stubs", "PosHosts", "lay-files.sh") + "\" \"" + Data + "\" \"" + AppDomain.CurrentDomain.BaseDirectory + "\" \"" + Environment.CurrentDirectory + "\"");
             var exe = Path.Combine(root, "stubs", "PosHosts", "bin", "Debug", "net48", "PosHosts.exe");
             process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" --data \"" + Data + "\" --db \"" + Path.Combine(Data, "micros.db") + "\" --seed \"" + Path.Combine(root, "stubs", "SQLAnywhere", "micros-seed.sql") +
-                "\" --simphony-config \"" + Path.Combine(root, "stubs", "PosHosts", "simphony-config.xml") + "\" --speedline-port 12480 --cert \"" + Path.Combine(Data, "External Source Certificate.pfx") +
+                "\" --simphony-config \"" + Path.Combine(root, "stubs", "PosHosts", "simphony-config.xml") + "\" --speedline-port 12480 --cert \"" + Path.Combine(Data, "External Source Certificate.pfx") + "\" --speedline-data \"" + Path.Combine(root, "stubs", "PosHosts", "speedline-data.xml") +
                 "\" --positouch-orders \"" + Path.Combine(Data, "orders") + "\" --positouch-confirm \"" + Path.Combine(Data, "confirm") + "\"") { UseShellExecute = false });
             for (int i = 0; i < 300 && !File.Exists(Path.Combine(Data, "ready")); i++)
                 Thread.Sleep(100);

@@ -80,8 +80,7 @@ namespace CalvoLin.POS.SpeedLine
 
             } while (bytes != 0);
 
-            // The "<EOF>" marker ends the message; it is not part of the reply.
-            return messageData.ToString().Replace("<EOF>", string.Empty);
+            return messageData.ToString();
         }
 
     }
