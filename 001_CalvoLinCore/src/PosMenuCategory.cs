@@ -17,17 +17,9 @@ namespace CalvoLin.Core
         {
             var item = new PosItem() { id = id, name = name, price = price };
             if (isCondiment)
-            {
-                if (modifiers == null)
-                    modifiers = new List<PosItem>();
                 modifiers.Add(item);
-            }
             else
-            {
-                if (items == null)
-                    items = new List<PosItem>();
                 items.Add(item);
-            }
         }
     }
 }

@@ -109,7 +109,7 @@ namespace CalvoLin.Core
             {
                 var uploadUrl = client.DownloadString(SecurityHelper.GetUrlBase() + "api/pos/menu/upload_url/" + RestaurantId + "?secret=" + SecretKey).Trim();
                 logger.Trace("Uploading menu for " + RestaurantId + " to " + uploadUrl);
-                client.UploadData(uploadUrl, "PUT", data);
+                client.UploadData(new Uri(uploadUrl), "PUT", data);
             }
         }
     }

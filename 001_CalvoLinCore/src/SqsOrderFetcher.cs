@@ -106,12 +106,15 @@ namespace CalvoLin.Core
 
         private void ReceiveLoop()
         {
+            // After an error the last client stays, so orders marked meanwhile still delete their messages.
+            var connected = false;
             while (running)
             {
                 try
                 {
-                    if (client == null)
+                    if (!connected)
                         Connect();
+                    connected = true;
                     var response = client.ReceiveMessage(new ReceiveMessageRequest(queueUrl) { WaitTimeSeconds = 20, MaxNumberOfMessages = 10 });
                     foreach (var message in response.Messages)
                     {
@@ -128,7 +131,7 @@ namespace CalvoLin.Core
                 {
                     logger.ErrorException("Error receiving orders", ex);
                     Report("Disconnected: " + ex.Message);
-                    client = null;
+                    connected = false;
                     Thread.Sleep(5000);
                 }
             }

@@ -24,8 +24,6 @@ namespace CalvoLin.Micros3700
 
 		public MicrosSettings Settings { get; set; }
 
-		public Micros3700OrderCreator() { }
-
 		private POSInterface GetPosInterface()
 		{
 			return new POSInterface("127.0.0.1",

@@ -24,7 +24,6 @@ namespace CalvoLin.Micros3700
 
 		private readonly List<ResPosAPI_MenuItem> menuItems = new List<ResPosAPI_MenuItem>();
 		private readonly List<List<ResPosAPI_MenuItemDefinition>> condiments = new List<List<ResPosAPI_MenuItemDefinition>>();
-		private readonly List<ResPosAPI_ComboMeal> comboMeals = new List<ResPosAPI_ComboMeal>();
 
 		public void AddMenuItem(int objectNum, string overridePrice, string reference, int menuLevel, string weight, int discountObjectNum)
 		{
@@ -61,7 +60,7 @@ namespace CalvoLin.Micros3700
 
 		public void BuildComboMealList()
 		{
-			ppComboMeals = comboMeals.ToArray();
+			ppComboMeals = new ResPosAPI_ComboMeal[0];
 		}
 
 		public void ClearEPaymentStruct()

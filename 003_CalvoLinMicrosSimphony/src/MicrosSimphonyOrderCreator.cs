@@ -15,8 +15,6 @@ namespace CalvoLin.MicrosSimphony
 
 		public MicrosSettings Settings { get; set; }
 
-		public MicrosSimphonyOrderCreator() { }
-
 		public bool ProcessOrder(Order order)
 		{
 			try

@@ -147,6 +147,15 @@ namespace CalvoLin.Tests
                 var sqs = new AmazonSQSClient(new BasicAWSCredentials("stub", "stub"), new AmazonSQSConfig() { ServiceURL = OrderHub.Url.TrimEnd('/'), AuthenticationRegion = "us-east-1" });
                 var attributes = sqs.GetQueueAttributes(OrderHub.Url + "123456789012/orders-r3-device-1", new List<string>() { "All" });
                 Assert.Equal(0, attributes.ApproximateNumberOfMessages + attributes.ApproximateNumberOfMessagesNotVisible);
+
+                // An order marked while the fetcher waits after a receive error still has its message deleted.
+                hub.Post("stub/orders/r3", NewOrder("3002"));
+                Assert.True(found.TryTake(out order, 60000));
+                hub.Post("stub/orders/r3", "{\"id\": \"3003\", \"items\": [{\"name\": \"no price\"}]}");
+                Assert.NotNull(OrderHub.WaitFor(() => messages.FirstOrDefault(m => m.StartsWith("Disconnected"))));
+                fetcher.MarkOrderAsProcessed("3002");
+                attributes = sqs.GetQueueAttributes(OrderHub.Url + "123456789012/orders-r3-device-1", new List<string>() { "All" });
+                Assert.Equal(1, attributes.ApproximateNumberOfMessages + attributes.ApproximateNumberOfMessagesNotVisible);
             }
             finally
             {
@@ -158,7 +167,7 @@ namespace CalvoLin.Tests
         public void EveryPosMenuUploaderMethodLandsAtTheBackEnd()
         {
             var uploader = new PosMenuUploader("r2", "secret1");
-            var menu = new List<PosMenuCategory>() { new PosMenuCategory() { id = "1", name = "Pizza" } };
+            var menu = new List<PosMenuCategory>() { new PosMenuCategory() { id = "1", name = "Pizza", items = new List<PosItem>(), modifiers = new List<PosItem>() } };
             menu[0].AddItem("101", "Cheese Pizza", "9.99", false);
             uploader.UploadData("posemployees", new[] { new PosUser() { id = "7", username = "ann" } });
             uploader.UploadDataWithTimeout("postables", new[] { new PosNamedItem() { id = "1", name = "T1" } });
@@ -173,10 +182,11 @@ namespace CalvoLin.Tests
             uploader.UploadLog(log + ".missing");
             uploader.UploadUnprocessedMenuDataToS3("{\"menu\": 1}");
             uploader.UploadUnprocessedMenuFileToS3(log);
+            Assert.Throws<UriFormatException>(() => new PosMenuUploader("r2", "wrong").UploadUnprocessedMenuDataToS3("{}"));
 
             var uploads = hub.Files("uploads", "r2").Select(f => Path.GetFileName(f).Split('-')[0]).OrderBy(k => k);
             Assert.Equal(new[] { "aldeloemployees", "log", "menu", "ops", "posemployees", "posmenu", "posmenu", "postables" }, uploads);
-            Assert.Contains(hub.Files("uploads", "r2"), f => File.ReadAllText(f) == "[{\"id\":\"1\",\"name\":\"Pizza\",\"items\":[{\"id\":\"101\",\"name\":\"Cheese Pizza\",\"price\":\"9.99\",\"p2\":null,\"major_category\":null,\"minor_category\":null}],\"modifiers\":null,\"menu_items\":null}]");
+            Assert.Contains(hub.Files("uploads", "r2"), f => File.ReadAllText(f) == "[{\"id\":\"1\",\"name\":\"Pizza\",\"items\":[{\"id\":\"101\",\"name\":\"Cheese Pizza\",\"price\":\"9.99\",\"p2\":null,\"major_category\":null,\"minor_category\":null}],\"modifiers\":[],\"menu_items\":null}]");
             var s3 = hub.Files("s3", "orderhub-menus", "r2").Select(File.ReadAllText).OrderBy(t => t, StringComparer.Ordinal);
             Assert.Equal(new[] { "log line", "{\"menu\": 1}" }, s3);
         }

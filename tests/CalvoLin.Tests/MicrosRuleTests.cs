@@ -125,7 +125,6 @@ namespace CalvoLin.Tests
         [Fact]
         public void AnErrorTheRetryCannotMendIsThrownAtOnce()
         {
-            var settings = PosFactory.GetPosSettings<CalvoLin.Micros3700.MicrosSettings>("r4", "secret4");
             Directory.CreateDirectory(Path.Combine(pos.Data, "res"));
             var before = Directory.GetFiles(Path.Combine(pos.Data, "res")).Length;
             Assert.ThrowsAny<Exception>(() => new CalvoLin.Micros3700.POSInterface().PrintCheck(new ResPosAPI_GuestCheck() { CheckSeq = 99999 }, 1));

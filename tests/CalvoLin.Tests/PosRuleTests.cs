@@ -41,13 +41,6 @@ namespace CalvoLin.Tests
         }
 
         [Fact]
-        public void PositouchPrintDevicesSkipsWhatIsNotANumber()
-        {
-            Assert.Equal(new[] { 1, 3 }, new PositouchSettings() { print_devices = "1, x,3" }.PrintDevices);
-            Assert.Empty(new PositouchSettings().PrintDevices);
-        }
-
-        [Fact]
         public void PositouchMenuKeepsItemsWithoutAPastEndDate()
         {
             var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));

@@ -11,10 +11,13 @@ namespace CalvoLin.Tests
     public class ServiceTests
     {
         private readonly OrderHub hub;
+        private readonly string eventLog = Folder();
 
         public ServiceTests(OrderHub hub, PosHostsRunner pos)
         {
             this.hub = hub;
+            // Mono writes the services' event log entries as files under this folder.
+            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + eventLog);
         }
 
         /// <summary>
@@ -73,6 +76,7 @@ namespace CalvoLin.Tests
             Thread.Sleep(3000);
             invalid.Stop();
             Assert.Null(hub.Read("completes", "2102"));
+            Assert.Contains(Directory.GetFiles(eventLog, "*", SearchOption.AllDirectories), f => File.ReadAllText(f).Contains("Missing required setting, orders will not be processed."));
         }
 
         [Fact]

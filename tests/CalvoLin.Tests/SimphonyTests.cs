@@ -66,8 +66,9 @@ namespace CalvoLin.Tests
             var creator = new MicrosSimphonyOrderCreator() { Settings = settings };
             Assert.True(creator.ProcessOrder(Micros3700Tests.SampleOrder("5003", "r5")));
             creator.UpdateFrequentData();
+            // Every check posted in this run is still open at the stand-in.
             var count = int.Parse(File.ReadAllText(hub.Files("uploads", "r5").Last(f => Path.GetFileName(f).StartsWith("posopenchecks-"))));
-            Assert.True(count >= 1);
+            Assert.Equal(Requests("PostTransactionEx").Length, count);
         }
     }
 }

@@ -7,7 +7,7 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://micros-hosting.com/EGateway/")]
-    public partial class SimphonyPosApi_GuestCheck : object, System.ComponentModel.INotifyPropertyChanged {
+    public partial class SimphonyPosApi_GuestCheck {
         
         private int checkSeqField;
         
@@ -41,7 +41,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.checkSeqField = value;
-                this.RaisePropertyChanged("CheckSeq");
             }
         }
         
@@ -53,7 +52,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.checkNumField = value;
-                this.RaisePropertyChanged("CheckNum");
             }
         }
         
@@ -65,7 +63,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.checkIDField = value;
-                this.RaisePropertyChanged("CheckID");
             }
         }
         
@@ -77,7 +74,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.checkEmployeeObjectNumField = value;
-                this.RaisePropertyChanged("CheckEmployeeObjectNum");
             }
         }
         
@@ -89,7 +85,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.checkRevenueCenterIDField = value;
-                this.RaisePropertyChanged("CheckRevenueCenterID");
             }
         }
         
@@ -101,7 +96,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.checkOrderTypeField = value;
-                this.RaisePropertyChanged("CheckOrderType");
             }
         }
         
@@ -113,7 +107,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.checkTableObjectNumField = value;
-                this.RaisePropertyChanged("CheckTableObjectNum");
             }
         }
         
@@ -125,7 +118,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.checkGuestCountField = value;
-                this.RaisePropertyChanged("CheckGuestCount");
             }
         }
         
@@ -137,7 +129,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.checkStatusBitsField = value;
-                this.RaisePropertyChanged("CheckStatusBits");
             }
         }
         
@@ -149,7 +140,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.checkDateToFireField = value;
-                this.RaisePropertyChanged("CheckDateToFire");
             }
         }
         
@@ -161,7 +151,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.eventObjectNumField = value;
-                this.RaisePropertyChanged("EventObjectNum");
             }
         }
         
@@ -173,16 +162,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.pCheckInfoLinesField = value;
-                this.RaisePropertyChanged("PCheckInfoLines");
-            }
-        }
-        
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-        
-        protected void RaisePropertyChanged(string propertyName) {
-            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
-            if ((propertyChanged != null)) {
-                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
     }
@@ -193,7 +172,7 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://micros-hosting.com/EGateway/")]
-    public partial class SimphonyPosApi_MenuItem : object, System.ComponentModel.INotifyPropertyChanged {
+    public partial class SimphonyPosApi_MenuItem {
         
         private SimphonyPosApi_MenuItemDefinition menuItemField;
         
@@ -207,7 +186,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.menuItemField = value;
-                this.RaisePropertyChanged("MenuItem");
             }
         }
         
@@ -219,16 +197,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.condimentsField = value;
-                this.RaisePropertyChanged("Condiments");
-            }
-        }
-        
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-        
-        protected void RaisePropertyChanged(string propertyName) {
-            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
-            if ((propertyChanged != null)) {
-                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
     }
@@ -239,7 +207,7 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://micros-hosting.com/EGateway/")]
-    public partial class SimphonyPosApi_MenuItemDefinition : object, System.ComponentModel.INotifyPropertyChanged {
+    public partial class SimphonyPosApi_MenuItemDefinition {
         
         private int miObjectNumField;
         
@@ -261,7 +229,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.miObjectNumField = value;
-                this.RaisePropertyChanged("MiObjectNum");
             }
         }
         
@@ -273,7 +240,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.miReferenceField = value;
-                this.RaisePropertyChanged("MiReference");
             }
         }
         
@@ -285,7 +251,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.miWeightField = value;
-                this.RaisePropertyChanged("MiWeight");
             }
         }
         
@@ -297,7 +262,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.miMenuLevelField = value;
-                this.RaisePropertyChanged("MiMenuLevel");
             }
         }
         
@@ -309,7 +273,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.miOverridePriceField = value;
-                this.RaisePropertyChanged("MiOverridePrice");
             }
         }
         
@@ -321,16 +284,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.itemDiscountField = value;
-                this.RaisePropertyChanged("ItemDiscount");
-            }
-        }
-        
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-        
-        protected void RaisePropertyChanged(string propertyName) {
-            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
-            if ((propertyChanged != null)) {
-                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
     }
@@ -341,7 +294,7 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://micros-hosting.com/EGateway/")]
-    public partial class SimphonyPosApi_Discount : object, System.ComponentModel.INotifyPropertyChanged {
+    public partial class SimphonyPosApi_Discount {
         
         private int discObjectNumField;
         
@@ -357,7 +310,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.discObjectNumField = value;
-                this.RaisePropertyChanged("DiscObjectNum");
             }
         }
         
@@ -369,7 +321,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.discAmountOrPercentField = value;
-                this.RaisePropertyChanged("DiscAmountOrPercent");
             }
         }
         
@@ -381,16 +332,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.discReferenceField = value;
-                this.RaisePropertyChanged("DiscReference");
-            }
-        }
-        
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-        
-        protected void RaisePropertyChanged(string propertyName) {
-            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
-            if ((propertyChanged != null)) {
-                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
     }
@@ -401,7 +342,7 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://micros-hosting.com/EGateway/")]
-    public partial class SimphonyPosApi_SvcCharge : object, System.ComponentModel.INotifyPropertyChanged {
+    public partial class SimphonyPosApi_SvcCharge {
         
         private int svcChgObjectNumField;
         
@@ -417,7 +358,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.svcChgObjectNumField = value;
-                this.RaisePropertyChanged("SvcChgObjectNum");
             }
         }
         
@@ -429,7 +369,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.svcChgAmountOrPercentField = value;
-                this.RaisePropertyChanged("SvcChgAmountOrPercent");
             }
         }
         
@@ -441,16 +380,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.svcChgReferenceField = value;
-                this.RaisePropertyChanged("SvcChgReference");
-            }
-        }
-        
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-        
-        protected void RaisePropertyChanged(string propertyName) {
-            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
-            if ((propertyChanged != null)) {
-                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
     }
@@ -461,7 +390,7 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://micros-hosting.com/EGateway/")]
-    public partial class SimphonyPosApi_TmedDetailItemEx : object, System.ComponentModel.INotifyPropertyChanged {
+    public partial class SimphonyPosApi_TmedDetailItemEx {
         
         private int tmedObjectNumField;
         
@@ -479,7 +408,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.tmedObjectNumField = value;
-                this.RaisePropertyChanged("TmedObjectNum");
             }
         }
         
@@ -491,7 +419,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.tmedPartialPaymentField = value;
-                this.RaisePropertyChanged("TmedPartialPayment");
             }
         }
         
@@ -503,7 +430,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.tmedReferenceField = value;
-                this.RaisePropertyChanged("TmedReference");
             }
         }
         
@@ -515,16 +441,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.tmedEPaymentField = value;
-                this.RaisePropertyChanged("TmedEPayment");
-            }
-        }
-        
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-        
-        protected void RaisePropertyChanged(string propertyName) {
-            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
-            if ((propertyChanged != null)) {
-                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
     }
@@ -535,7 +451,7 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://micros-hosting.com/EGateway/")]
-    public partial class SimphonyPosApi_EPayment : object, System.ComponentModel.INotifyPropertyChanged {
+    public partial class SimphonyPosApi_EPayment {
         
         private EPaymentDirective paymentCommandField;
         
@@ -553,7 +469,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.paymentCommandField = value;
-                this.RaisePropertyChanged("PaymentCommand");
             }
         }
         
@@ -565,7 +480,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.accountDataSourceField = value;
-                this.RaisePropertyChanged("AccountDataSource");
             }
         }
         
@@ -577,7 +491,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.accountTypeField = value;
-                this.RaisePropertyChanged("AccountType");
             }
         }
         
@@ -589,16 +502,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.issueNumberField = value;
-                this.RaisePropertyChanged("IssueNumber");
-            }
-        }
-        
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-        
-        protected void RaisePropertyChanged(string propertyName) {
-            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
-            if ((propertyChanged != null)) {
-                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
     }
@@ -659,7 +562,7 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://micros-hosting.com/EGateway/")]
-    public partial class SimphonyPosApi_OperationalResult : object, System.ComponentModel.INotifyPropertyChanged {
+    public partial class SimphonyPosApi_OperationalResult {
         
         private bool successField;
         
@@ -675,7 +578,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.successField = value;
-                this.RaisePropertyChanged("Success");
             }
         }
         
@@ -687,7 +589,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.errorCodeField = value;
-                this.RaisePropertyChanged("ErrorCode");
             }
         }
         
@@ -699,16 +600,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.errorMessageField = value;
-                this.RaisePropertyChanged("ErrorMessage");
-            }
-        }
-        
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-        
-        protected void RaisePropertyChanged(string propertyName) {
-            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
-            if ((propertyChanged != null)) {
-                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
     }
@@ -719,7 +610,7 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://micros-hosting.com/EGateway/")]
-    public partial class SimphonyPosApi_OpenChecks : object, System.ComponentModel.INotifyPropertyChanged {
+    public partial class SimphonyPosApi_OpenChecks {
         
         private SimphonyPosApi_OperationalResult operationalResultField;
         
@@ -733,7 +624,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.operationalResultField = value;
-                this.RaisePropertyChanged("OperationalResult");
             }
         }
         
@@ -745,16 +635,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.checkSummaryField = value;
-                this.RaisePropertyChanged("CheckSummary");
-            }
-        }
-        
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-        
-        protected void RaisePropertyChanged(string propertyName) {
-            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
-            if ((propertyChanged != null)) {
-                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
     }
@@ -765,7 +645,7 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://micros-hosting.com/EGateway/")]
-    public partial class SimphonyPosApi_ConfigInfoRequest : object, System.ComponentModel.INotifyPropertyChanged {
+    public partial class SimphonyPosApi_ConfigInfoRequest {
         
         private int employeeObjectNumberField;
         
@@ -781,7 +661,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.employeeObjectNumberField = value;
-                this.RaisePropertyChanged("EmployeeObjectNumber");
             }
         }
         
@@ -793,7 +672,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.rVCObjectNumberField = value;
-                this.RaisePropertyChanged("RVCObjectNumber");
             }
         }
         
@@ -805,16 +683,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.configurationInfoField = value;
-                this.RaisePropertyChanged("ConfigurationInfo");
-            }
-        }
-        
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-        
-        protected void RaisePropertyChanged(string propertyName) {
-            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
-            if ((propertyChanged != null)) {
-                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
     }
@@ -825,7 +693,7 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://micros-hosting.com/EGateway/")]
-    public partial class SimphonyPosApi_ConfigInfo : object, System.ComponentModel.INotifyPropertyChanged {
+    public partial class SimphonyPosApi_ConfigInfo {
         
         private EConfigurationInfoType configurationInfoTypeIDField;
         
@@ -841,7 +709,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.configurationInfoTypeIDField = value;
-                this.RaisePropertyChanged("ConfigurationInfoTypeID");
             }
         }
         
@@ -853,7 +720,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.startIndexField = value;
-                this.RaisePropertyChanged("StartIndex");
             }
         }
         
@@ -865,16 +731,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.maxRecordCountField = value;
-                this.RaisePropertyChanged("MaxRecordCount");
-            }
-        }
-        
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-        
-        protected void RaisePropertyChanged(string propertyName) {
-            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
-            if ((propertyChanged != null)) {
-                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
     }
@@ -885,7 +741,7 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://micros-hosting.com/EGateway/")]
-    public partial class SimphonyPosApi_ConfigInfoResponse : object, System.ComponentModel.INotifyPropertyChanged {
+    public partial class SimphonyPosApi_ConfigInfoResponse {
         
         private SimphonyPosApi_OperationalResult operationalResultField;
         
@@ -913,7 +769,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.operationalResultField = value;
-                this.RaisePropertyChanged("OperationalResult");
             }
         }
         
@@ -925,7 +780,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.menuItemDefinitionsField = value;
-                this.RaisePropertyChanged("MenuItemDefinitions");
             }
         }
         
@@ -937,7 +791,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.menuItemPriceField = value;
-                this.RaisePropertyChanged("MenuItemPrice");
             }
         }
         
@@ -949,7 +802,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.menuItemClassField = value;
-                this.RaisePropertyChanged("MenuItemClass");
             }
         }
         
@@ -961,7 +813,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.familyGroupsField = value;
-                this.RaisePropertyChanged("FamilyGroups");
             }
         }
         
@@ -973,7 +824,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.menuItemMastersField = value;
-                this.RaisePropertyChanged("MenuItemMasters");
             }
         }
         
@@ -985,7 +835,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.servingPeriodField = value;
-                this.RaisePropertyChanged("ServingPeriod");
             }
         }
         
@@ -997,7 +846,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.menuLevelField = value;
-                this.RaisePropertyChanged("MenuLevel");
             }
         }
         
@@ -1009,16 +857,6 @@ namespace CalvoLin.MicrosSimphony.SimphonyPosAPIWebServiceReference {
             }
             set {
                 this.menuItemSluField = value;
-                this.RaisePropertyChanged("MenuItemSlu");
-            }
-        }
-        
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-        
-        protected void RaisePropertyChanged(string propertyName) {
-            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
-            if ((propertyChanged != null)) {
-                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
     }
