@@ -117,11 +117,9 @@ namespace PosHosts
                     TotalsTotalDue = (total - tenderAmount).ToString("F2"),
                     TotalsAutoSvcChgTotals = svc.ToString("F2")
                 };
-                check.pPrintJobIds = new[] { transSeq };
                 return Soap.Response(call, new[] { Soap.Write(call, "pGuestCheck", check) }
                     .Concat(Soap.Echo(call, "ppMenuItems", "ppComboMeals", "pServiceChg", "pSubTotalDiscount", "pTmedDetail"))
-                    .Concat(new[] { Soap.Write(call, "pTotalsResponse", totals) })
-                    .Concat(Soap.Echo(call, "ppCheckPrintLines", "ppVoucherOutput")).ToArray());
+                    .Concat(new[] { Soap.Write(call, "pTotalsResponse", totals) }).ToArray());
             }
         }
 

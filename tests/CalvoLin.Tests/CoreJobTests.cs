@@ -24,12 +24,6 @@ namespace CalvoLin.Tests
             this.hub = hub;
         }
 
-        private static string NewOrder(string id)
-        {
-            return "{\"id\": \"" + id + "\", \"type\": \"takeout\", \"customer_name\": \"Test\", \"subtotal\": 5.0, \"total_amount\": 5.4, \"due_timestamp\": 0," +
-                   " \"items\": [{\"name\": \"Soup\", \"quantity\": 1, \"pos\": \"105\", \"price\": 5.0, \"total_price\": 5.0, \"options\": []}]}";
-        }
-
         [Fact]
         public void OrderFetcherOnTheServiceTimerRaisesEachPendingOrder()
         {
@@ -76,7 +70,7 @@ namespace CalvoLin.Tests
         [Fact]
         public void MarkingAndFetchingReportTheBackEndsAnswers()
         {
-            hub.Post("stub/orders/r2", NewOrder("2001"));
+            hub.Post("stub/orders/r2", OrderHub.NewOrder("2001"));
             var fetcher = new OrderFetcher("r2", "secret1", "pos", false);
             var markErrors = new List<string>();
             var fetchErrors = new List<string>();
@@ -135,7 +129,7 @@ namespace CalvoLin.Tests
             fetcher.StartProcessing();
             try
             {
-                hub.Post("stub/orders/r3", NewOrder("3001"));
+                hub.Post("stub/orders/r3", OrderHub.NewOrder("3001"));
                 Order order;
                 Assert.True(found.TryTake(out order, 60000));
                 Assert.Equal("3001", order.Id);
@@ -149,7 +143,7 @@ namespace CalvoLin.Tests
                 Assert.Equal(0, attributes.ApproximateNumberOfMessages + attributes.ApproximateNumberOfMessagesNotVisible);
 
                 // An order marked while the fetcher waits after a receive error still has its message deleted.
-                hub.Post("stub/orders/r3", NewOrder("3002"));
+                hub.Post("stub/orders/r3", OrderHub.NewOrder("3002"));
                 Assert.True(found.TryTake(out order, 60000));
                 hub.Post("stub/orders/r3", "{\"id\": \"3003\", \"items\": [{\"name\": \"no price\"}]}");
                 Assert.NotNull(OrderHub.WaitFor(() => messages.FirstOrDefault(m => m.StartsWith("Disconnected"))));

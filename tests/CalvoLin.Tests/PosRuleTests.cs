@@ -43,8 +43,7 @@ namespace CalvoLin.Tests
         [Fact]
         public void PositouchMenuKeepsItemsWithoutAPastEndDate()
         {
-            var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
+            var folder = OrderHub.NewFolder();
             var export = Path.Combine(folder, "IndataDbf.xml");
             Func<string, string, string> item = (id, end) => "<MenuItem><ItemNumber>" + id + "</ItemNumber><Description>Item " + id + "</Description><EndDate>" + end + "</EndDate><MajorCategory>" + id + "</MajorCategory></MenuItem>";
             File.WriteAllText(export, "<IndataDbf>" + item("1", "") + item("2", "00/00/0000") + item("3", "00/00/2000") + item("4", "01/01/2001") + item("5", DateTime.Today.AddDays(3).ToString("MM/dd/yyyy")) + item("6", "soon") + "</IndataDbf>");

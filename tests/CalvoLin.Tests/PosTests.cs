@@ -48,17 +48,10 @@ namespace CalvoLin.Tests
             return OrderFetcher.GetPendingOrders(restaurantId, "secret" + restaurantId.Substring(1)).Single(o => o.Id == id);
         }
 
-        private static string NewFolder()
-        {
-            var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            return folder;
-        }
-
         [Fact]
         public void FocusWritesEachOrderAsCleanedXml()
         {
-            var orders = NewFolder();
+            var orders = OrderHub.NewFolder();
             UseSettings("{\"RestaurantId\": \"r8\", \"Secret\": \"secret8\", \"OrdersPath\": \"" + orders + "\"}");
             var writer = (FileOrderWriter)PosFactory.GetOrderCreator("r8", "secret8");
             Assert.True(writer.ProcessOrder(Place("r8", "8001")));
@@ -79,7 +72,7 @@ namespace CalvoLin.Tests
             Assert.Equal("ORDER 7001\nITEM 2 101 Pizza\n  OPTION 201 Mushrooms\n  OPTION Onion-Sub No Onion\n  NOTE cut in squares\n", File.ReadAllText(Directory.GetFiles(Path.Combine(pos.Data, "positouch"), "*7001.xml").Single()));
             Assert.StartsWith(" Order 7001 accepted as check", hub.Read("confirm", "7001"));
 
-            var menu = NewFolder();
+            var menu = OrderHub.NewFolder();
             var export = Path.Combine(menu, "IndataDbf.xml");
             File.WriteAllText(export, "<IndataDbf><MenuItem><ItemNumber>101</ItemNumber><Description>Cheese Pizza</Description><Price1>10.00</Price1></MenuItem>" +
                 "<MenuItem><ItemNumber>102</ItemNumber><Description>Old Soda</Description><EndDate>01/01/2020</EndDate></MenuItem></IndataDbf>");

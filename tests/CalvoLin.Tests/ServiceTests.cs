@@ -11,7 +11,7 @@ namespace CalvoLin.Tests
     public class ServiceTests
     {
         private readonly OrderHub hub;
-        private readonly string eventLog = Folder();
+        private readonly string eventLog = OrderHub.NewFolder();
 
         public ServiceTests(OrderHub hub, PosHostsRunner pos)
         {
@@ -37,42 +37,29 @@ namespace CalvoLin.Tests
             }
         }
 
-        private static string NewOrder(string id, bool test = false)
-        {
-            return "{\"id\": \"" + id + "\", \"type\": \"takeout\", \"customer_name\": \"Test " + id + "\", \"subtotal\": 5, \"total_amount\": 5.4, \"due_timestamp\": 0, \"test\": " + (test ? "true" : "false") +
-                ", \"items\": [{\"name\": \"Soup\", \"quantity\": 1, \"pos\": \"105\", \"price\": 5, \"total_price\": 5, \"options\": []}]}";
-        }
-
-        private static string Folder()
-        {
-            var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            return folder;
-        }
-
         [Fact]
         public void OrdersAreMarkedOnlyWhenTheyReachThePos()
         {
             var noCreator = new Service("{\"RestaurantId\": \"r2\", \"Secret\": \"secret1\", \"DisableAutoUpdates\": true}");
-            hub.Post("stub/orders/r2", NewOrder("2101"));
+            hub.Post("stub/orders/r2", OrderHub.NewOrder("2101"));
             Assert.NotNull(OrderHub.WaitFor(() => hub.Read("completes", "2101")));
             noCreator.Stop();
 
             var speedLine = new Service("{\"RestaurantId\": \"r6\", \"Secret\": \"secret6\", \"DisableAutoUpdates\": true}");
-            hub.Post("stub/orders/r6", NewOrder("6101"));
+            hub.Post("stub/orders/r6", OrderHub.NewOrder("6101"));
             Assert.NotNull(OrderHub.WaitFor(() => hub.Read("set_id", "6101")));
             Assert.NotNull(hub.Read("completes", "6101"));
             speedLine.Stop();
 
             var failing = new Service("{\"RestaurantId\": \"r8\", \"Secret\": \"secret8\", \"DisableAutoUpdates\": true, \"OrdersPath\": \"/nonexistent/orders\"}");
-            hub.Post("stub/orders/r8", NewOrder("8101"));
+            hub.Post("stub/orders/r8", OrderHub.NewOrder("8101"));
             Assert.NotNull(OrderHub.WaitFor(() => hub.Read("requests.log").Contains("/admin/api/pos/order/8101") ? "" : null));
             Thread.Sleep(2000);
             failing.Stop();
             Assert.Null(hub.Read("completes", "8101"));
 
             var invalid = new Service("{\"RestaurantId\": \"r2\", \"DisableAutoUpdates\": true}");
-            hub.Post("stub/orders/r2", NewOrder("2102"));
+            hub.Post("stub/orders/r2", OrderHub.NewOrder("2102"));
             Thread.Sleep(3000);
             invalid.Stop();
             Assert.Null(hub.Read("completes", "2102"));
@@ -82,11 +69,11 @@ namespace CalvoLin.Tests
         [Fact]
         public void PrintOrderPrintsOnEveryPrinterSetButNotTestOrders()
         {
-            var folder = Folder();
+            var folder = OrderHub.NewFolder();
             var service = new Service("{\"RestaurantId\": \"r2\", \"Secret\": \"secret1\", \"DisableAutoUpdates\": true, \"Copies\": 2, \"PrinterName\": \"" + folder + "/first\", \"SecondPrinterName\": \"" + folder + "/second\", " +
                 "\"FirstHeaderCommands\": \"<start>\", \"SerialPrinterPort1\": \" " + folder + "/serial \"}");
-            hub.Post("stub/orders/r2", NewOrder("2201", true));
-            hub.Post("stub/orders/r2", NewOrder("2202"));
+            hub.Post("stub/orders/r2", OrderHub.NewOrder("2201", true));
+            hub.Post("stub/orders/r2", OrderHub.NewOrder("2202"));
             Assert.NotNull(OrderHub.WaitFor(() => File.Exists(Path.Combine(folder, "serial")) ? "" : null, 60));
             Thread.Sleep(1000);
             service.Stop();
@@ -101,7 +88,7 @@ namespace CalvoLin.Tests
         /// </summary>
         private static void Drop(string folder, string text)
         {
-            var file = Path.Combine(Folder(), "menu.txt");
+            var file = Path.Combine(OrderHub.NewFolder(), "menu.txt");
             File.WriteAllText(file, text);
             File.Move(file, Path.Combine(folder, "menu.txt"));
         }
@@ -109,7 +96,7 @@ namespace CalvoLin.Tests
         [Fact]
         public void DroppedMenuFilesAreUploadedAndMovedToProcessed()
         {
-            var menu = Folder();
+            var menu = OrderHub.NewFolder();
             var service = new Service("{\"RestaurantId\": \"r2\", \"Secret\": \"secret1\", \"DisableAutoUpdates\": true, \"MenuPath\": \"" + menu + "\"}");
             Drop(menu, "first menu");
             Assert.NotNull(OrderHub.WaitFor(() => File.Exists(Path.Combine(menu, "Processed", "menu.txt")) ? "" : null, 40));

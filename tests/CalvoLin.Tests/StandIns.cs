@@ -57,6 +57,22 @@ namespace CalvoLin.Tests
             return Directory.Exists(folder) ? Directory.GetFiles(folder, "*", SearchOption.AllDirectories) : new string[0];
         }
 
+        /// <summary>
+        /// An order of one Soup (pos 105), as the back end queues it; a test order when test is set.
+        /// </summary>
+        public static string NewOrder(string id, bool test = false)
+        {
+            return "{\"id\": \"" + id + "\", \"type\": \"takeout\", \"customer_name\": \"Test " + id + "\", \"subtotal\": 5, \"total_amount\": 5.4, \"due_timestamp\": 0, \"test\": " + (test ? "true" : "false") +
+                ", \"items\": [{\"name\": \"Soup\", \"quantity\": 1, \"pos\": \"105\", \"price\": 5, \"total_price\": 5, \"options\": []}]}";
+        }
+
+        public static string NewFolder()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
         public static string FindRoot()
         {
             var dir = AppDomain.CurrentDomain.BaseDirectory;
