@@ -98,8 +98,8 @@ namespace CalvoLin.Core
         }
 
         /// <summary>
-        /// Any reply other than exactly "Success" raises OnMarkError with an Order that carries
-        /// only the Id. A request that throws raises OnOrderFetchError instead.
+        /// Any reply other than exactly "Success", or a request that throws, raises OnMarkError
+        /// with an Order that carries only the Id.
         /// </summary>
         public void MarkOrderAsProcessed(string orderId)
         {
@@ -119,11 +119,15 @@ namespace CalvoLin.Core
             }
             catch (Exception ex)
             {
-                logger.ErrorException("Error fetching orders: " + data, ex);
-                if (this.OnOrderFetchError != null)
+                logger.ErrorException("Error marking order " + orderId + ": " + data, ex);
+                if (OnMarkError != null)
                 {
-                    this.OnOrderFetchError(this, new OrderCreationEventArgs("Error fetching orders: " + data));
+                    this.OnMarkError(this, new OrderEventArgs(new Order() { Id = orderId }));
                 }
+            }
+            finally
+            {
+                client.Dispose();
             }
         }
 
@@ -159,6 +163,10 @@ namespace CalvoLin.Core
                     this.OnOrderFetchError(this, new OrderCreationEventArgs("Error fetching orders: " + data));
                 }
             }
+            finally
+            {
+                client.Dispose();
+            }
         }
 
         #region IDisposable Members
@@ -166,6 +174,10 @@ namespace CalvoLin.Core
         public void Dispose()
         {
             StopProcessing();
+            if (timer != null)
+                timer.Dispose();
+            if (serviceTimer != null)
+                serviceTimer.Dispose();
         }
 
         #endregion
@@ -215,8 +227,8 @@ namespace CalvoLin.Core
         }
 
         /// <summary>
-        /// A missing token or a blank string gives 0. Numeric strings are parsed with the current
-        /// thread culture, unlike option prices, which use en-US.
+        /// A missing token or a blank string gives 0. Numeric strings are parsed with the invariant
+        /// culture, as option prices are with en-US, so "2.50" is 2.50 on every machine.
         /// </summary>
         static decimal GetDecimalSafe(JToken token)
         {
@@ -227,7 +239,7 @@ namespace CalvoLin.Core
             {
                 if (String.IsNullOrWhiteSpace((string)token))
                     return 0;
-                return Convert.ToDecimal((string)token);
+                return Convert.ToDecimal((string)token, CultureInfo.InvariantCulture);
             }
             else
                 return (decimal)token;

@@ -60,12 +60,16 @@ namespace CalvoLin.Core
             catch (Exception e)
             {
                 // If the request itself threw, result still holds its initial text, not a server
-                // reply.
-                logger.ErrorException("Error fetching orders: " + result, e);
-                if (OnOrderFetchError != null)
+                // reply; the order stays unmarked, so it is reported as a failed mark.
+                logger.ErrorException("Error marking order " + orderId + ": " + result, e);
+                if (OnMarkError != null)
                 {
-                    OnOrderFetchError(this, new OrderCreationEventArgs("Error fetching orders: " + result));
+                    OnMarkError(this, new OrderEventArgs(new Order { Id = orderId }));
                 }
+            }
+            finally
+            {
+                client.Dispose();
             }
         }
 
@@ -106,14 +110,20 @@ namespace CalvoLin.Core
                     OnOrderFetchError(this, new OrderCreationEventArgs("Error fetching orders: " + result));
                 }
             }
+            finally
+            {
+                client.Dispose();
+            }
         }
 
         /// <summary>
-        /// Only stops the timer; it is neither disposed nor detached from ProcessOrders.
+        /// Stops the timer, detaches it from ProcessOrders and disposes it.
         /// </summary>
         public void Dispose()
         {
             this.StopProcessing();
+            timer.Tick -= ProcessOrders;
+            timer.Dispose();
         }
     }
 }

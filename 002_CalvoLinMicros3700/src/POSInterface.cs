@@ -464,15 +464,18 @@ namespace CalvoLin.Micros3700
 								var overrideModifierPrice = settings.OverridePosPrices;
 
 								var modifierName = string.Empty;
+								// The option keeps its own PosId, so every unit sees its level and
+								// its fallback.
+								var optionPosId = o.PosId;
 
 								// Invalid modifiers fall back to the exception option, which
 								// carries the option name and price. Otherwise only this unit of
 								// the modifier is skipped.
-								if(string.IsNullOrWhiteSpace(o.PosId) || !IsValidItem(conn, o.PosId, false))
+								if(string.IsNullOrWhiteSpace(optionPosId) || !IsValidItem(conn, optionPosId, false))
 								{
 									if(settings.ExceptionOptionId > 0)
 									{
-										o.PosId = settings.ExceptionOptionId.ToString();
+										optionPosId = settings.ExceptionOptionId.ToString();
 										modifierName = o.OptionName;
 										overrideModifierPrice = true;
 									}
@@ -506,15 +509,15 @@ namespace CalvoLin.Micros3700
 
 								var modifierPriceStr = overrideModifierPrice ? o.Price.ToString("F") : string.Empty;
 
-								logger.Trace("Adding option number: " + o.PosId + " Price: " + modifierPriceStr);
+								logger.Trace("Adding option number: " + optionPosId + " Price: " + modifierPriceStr);
 								int modLevel = 1;
-								if(o.PosId.Contains(levelSeparator))
+								if(optionPosId.Contains(levelSeparator))
 								{
-									var parts = o.PosId.Split(new[] { levelSeparator }, StringSplitOptions.RemoveEmptyEntries);
-									o.PosId = parts[0];
+									var parts = optionPosId.Split(new[] { levelSeparator }, StringSplitOptions.RemoveEmptyEntries);
+									optionPosId = parts[0];
 									modLevel = int.Parse(parts[1]);
 								}
-								posApiTransaction.AddCondiment(Convert.ToInt32(o.PosId), modifierPriceStr, modifierName, modLevel, string.Empty);
+								posApiTransaction.AddCondiment(Convert.ToInt32(optionPosId), modifierPriceStr, modifierName, modLevel, string.Empty);
 							}
 						}
 					}
@@ -524,8 +527,8 @@ namespace CalvoLin.Micros3700
 
 				// This mirrors the fee choice in CreateNewCheck, so a fee is posted either as a
 				// service charge there or as an item here, never both. A regular fee item is used
-				// only when no fee service is set.
-				if(order.IsDelivery && order.DeliveryFee > 0)
+				// only when no fee service is set, and no item when a DSP fee service is set.
+				if(order.IsDelivery && order.DeliveryFee > 0 && !(order.IsDSPDelivery && settings.DSPDeliveryFeeServiceId > 0))
 				{
 					if(order.IsDSPDelivery && settings.DSPDeliveryFeeItemId > 0)
 					{
@@ -629,8 +632,7 @@ namespace CalvoLin.Micros3700
 
 		/// <summary>
 		/// Retries only when HandleResException judges the error recoverable, up to 10 attempts.
-		/// Any other error is rethrown at once. If every attempt fails after being handled, the
-		/// unchanged input check is returned without an exception.
+		/// Any other error is rethrown at once, and so is the tenth attempt's error.
 		/// </summary>
 		private ResPosAPI_GuestCheck RunApiTransactionWithRetry(ResPosApiWebService posApiWebService, ResPosApiTransaction posApiTransaction, PosApiTransactionType type)
 		{
@@ -696,9 +698,9 @@ namespace CalvoLin.Micros3700
 				}
 				catch(Exception ex)
 				{
-					// retryCount is always below max inside the loop, so the handler's answer
-					// alone decides between retry and rethrow.
-					if(HandleResException(ex) && retryCount < maxRetryCount)
+					// The last attempt's error is rethrown even when handled, so a transaction
+					// that never went through is not returned as if it had.
+					if(HandleResException(ex) && retryCount < maxRetryCount - 1)
 					{
 						retryCount++;
 					}
@@ -734,8 +736,8 @@ namespace CalvoLin.Micros3700
 				posApiTransaction.pTmedDetailItem.TmedCreditCard.CCTipAmount = "0.00";
 
 				int retryCount = 0;
-				// Allows at most 2 handled retries. After that, the loop ends without an exception
-				// even if the check was not closed.
+				// Allows at most 2 attempts. The second attempt's error is rethrown even when
+				// handled, so a check that was not closed is not taken as closed.
 				while(retryCount < 2)
 				{
 					try
@@ -754,7 +756,7 @@ namespace CalvoLin.Micros3700
 					}
 					catch(Exception ex)
 					{
-						if(!HandleResException(ex))
+						if(!HandleResException(ex) || retryCount == 1)
 						{
 							throw;
 						}
@@ -862,7 +864,9 @@ namespace CalvoLin.Micros3700
 
 				using(var sAComm = new SACommand(query, conn))
 				{
-					return Convert.ToInt32(sAComm.ExecuteScalar().ToString().Trim());
+					// With no device width the minimum is empty, which gives 0 for the caller to raise.
+					int width;
+					return int.TryParse(sAComm.ExecuteScalar().ToString().Trim(), out width) ? width : 0;
 				}
 			}
 		}
@@ -1726,8 +1730,8 @@ namespace CalvoLin.Micros3700
 				responses.Add(paymentCheck);
 			}
 
-			// Pays the online svc charge
-			if(settings.OnlineSvcChargeId > 0)
+			// Pays the online svc charge, which only the card payment above posts
+			if(settings.OnlineSvcChargeId > 0 && chargeAmount > 0)
 			{
 				var paymentCheck = LogPayment(check, settings.ServiceId, "0.00", settings.OnlineSvcChargeId, "-0.05");
 				responses.Add(paymentCheck);

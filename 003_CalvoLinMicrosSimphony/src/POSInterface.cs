@@ -453,14 +453,16 @@ namespace CalvoLin.MicrosSimphony
 			{
 				// An item whose PosId is blank or absent from the POS menu becomes the exception
 				// item when one is configured, with the item name carried as its reference. If no
-				// exception item is configured, the item is silently dropped from the check.
-				if (string.IsNullOrWhiteSpace(item.PosId) || !validMenuItemObjectNumbers.Value.Contains(item.PosId))
+				// exception item is configured, the item is silently dropped from the check. The
+				// number before the level separator is the one checked. The item keeps its own
+				// PosId, so a later call on the same order sees the same id.
+				var itemPosId = item.PosId;
+				if (string.IsNullOrWhiteSpace(itemPosId) || !validMenuItemObjectNumbers.Value.Contains(itemPosId.Split(new string[] { levelSeparator }, StringSplitOptions.None)[0]))
 				{
 					if (settings.ExceptionItemId > 0)
 					{
-						item.PosId = settings.ExceptionItemId.ToString();
-						// This flag is set but the price below reads settings.OverridePosPrices
-						// directly, so an exception item is priced by that setting alone.
+						itemPosId = settings.ExceptionItemId.ToString();
+						// From here on items are priced from the order, as the exception item is.
 						overriddenPricesWithExceptionItem = true;
 						item.Notes = item.Name;
 					}
@@ -472,25 +474,23 @@ namespace CalvoLin.MicrosSimphony
 
 				int menuLevel = 1;
 				// A PosId may carry a menu level after the separator, e.g. "1234~~~~2" gives
-				// object number 1234 at level 2. Without the separator the level is 1. The split
-				// writes the bare number back into item.PosId, so a later call on the same order
-				// no longer sees the level.
-				if (item.PosId.Contains(levelSeparator))
+				// object number 1234 at level 2. Without the separator the level is 1.
+				if (itemPosId.Contains(levelSeparator))
 				{
-					var posIdArray = item.PosId.Split(new string[] { levelSeparator }, StringSplitOptions.RemoveEmptyEntries);
-					item.PosId = posIdArray[0];
+					var posIdArray = itemPosId.Split(new string[] { levelSeparator }, StringSplitOptions.RemoveEmptyEntries);
+					itemPosId = posIdArray[0];
 					menuLevel = int.Parse(posIdArray[1]);
 				}
 
 				// int.Parse throws on a non-numeric PosId, which aborts the whole list; only
 				// membership in the valid set is checked above.
-				int itemNumber = int.Parse(item.PosId);
+				int itemNumber = int.Parse(itemPosId);
 				// Each unit of quantity becomes a separate menu item with its own full set of
 				// condiments. A quantity of 3 with two options of quantity 2 sends 3 items with 4
 				// condiments each.
 				for (int i = 0; i < item.Quantity; i++)
 				{
-					var price = settings.OverridePosPrices ? item.BasePrice.ToString("F") : string.Empty;
+					var price = overriddenPricesWithExceptionItem ? item.BasePrice.ToString("F") : string.Empty;
 					logger.Trace("Adding item number: " + itemNumber + " Price: " + price);
 
 					var mi = createMenuItem(itemNumber, price, item.Notes, menuLevel, string.Empty);
@@ -503,15 +503,14 @@ namespace CalvoLin.MicrosSimphony
 							var exceptionOptionName = string.Empty;
 							// Options follow the same rule as items. Invalid ones map to the
 							// exception option, priced from the order and referenced by name;
-							// otherwise they are skipped. Because option.PosId is overwritten
-							// here, the next unit of the same item finds it already valid.
-							// exceptionOptionName and the forced price then apply only to the
-							// first unit.
-							if (string.IsNullOrWhiteSpace(option.PosId) || !validOptionObjectNumbers.Value.Contains(option.PosId))
+							// otherwise they are skipped. The option keeps its own PosId, so
+							// every unit of the item, and every call, maps it the same way.
+							var optionPosId = option.PosId;
+							if (string.IsNullOrWhiteSpace(optionPosId) || !validOptionObjectNumbers.Value.Contains(optionPosId.Split(new string[] { levelSeparator }, StringSplitOptions.None)[0]))
 							{
 								if (settings.ExceptionOptionId > 0)
 								{
-									option.PosId = settings.ExceptionOptionId.ToString();
+									optionPosId = settings.ExceptionOptionId.ToString();
 									exceptionOptionName = option.OptionName;
 									overridePriceWithExceptionOption = true;
 								}
@@ -548,16 +547,16 @@ namespace CalvoLin.MicrosSimphony
 							}
 
 							var Price = overridePriceWithExceptionOption ? option.Price.ToString("F") : string.Empty;
-							logger.Trace("Adding option number: " + option.PosId + " Price: " + Price);
+							logger.Trace("Adding option number: " + optionPosId + " Price: " + Price);
 
 							int optionMenuLevel = 1;
-							if (option.PosId.Contains(levelSeparator))
+							if (optionPosId.Contains(levelSeparator))
 							{
-								var posIdArray = option.PosId.Split(new string[] { levelSeparator }, StringSplitOptions.RemoveEmptyEntries);
-								option.PosId = posIdArray[0];
+								var posIdArray = optionPosId.Split(new string[] { levelSeparator }, StringSplitOptions.RemoveEmptyEntries);
+								optionPosId = posIdArray[0];
 								optionMenuLevel = int.Parse(posIdArray[1]);
 							}
-							var condiment = createCondiment(int.Parse(option.PosId),
+							var condiment = createCondiment(int.Parse(optionPosId),
 								Price, exceptionOptionName, optionMenuLevel, string.Empty);
 							condiments.Add(condiment);
 						}
@@ -769,6 +768,8 @@ namespace CalvoLin.MicrosSimphony
 							foreach (XmlNode node in nodeList)
 							{
 								XmlNode importNode = resultXml.ImportNode(node, true);
+								// Json.NET writes an element marked json:Array as an array, even a single one.
+								((XmlElement)importNode).SetAttribute("Array", "http://james.newtonking.com/projects/json", "true");
 								resultXml.DocumentElement.AppendChild(importNode);
 							}
 						}
@@ -794,9 +795,9 @@ namespace CalvoLin.MicrosSimphony
 			logger.Debug(elementTagName + " - count - " + totalRecordCount);
 
 			// All matched elements sit under one <data> root, and the loaders below read that
-			// "data" object. With a single match, Json.NET emits an object rather than an array,
-			// and the (JArray) casts in the loaders would then fail.
-			return JsonConvert.SerializeXmlNode(resultXml);
+			// "data" object; each table in it is an array, as every element carries json:Array.
+			// With no match there is no table, and null is returned, as callers skip it.
+			return totalRecordCount == 0 ? null : JsonConvert.SerializeXmlNode(resultXml);
 		}
 
 		public HashSet<string> loadValidMenuItemObjectIds()

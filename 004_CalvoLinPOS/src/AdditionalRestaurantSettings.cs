@@ -104,7 +104,7 @@ namespace CalvoLin.POS
         {
             get
             {
-                return !string.IsNullOrWhiteSpace(Settings.Instance.RestaurantId) && !string.IsNullOrWhiteSpace(Settings.Instance.Secret);
+                return !string.IsNullOrWhiteSpace(this.RestaurantId) && !string.IsNullOrWhiteSpace(this.Secret);
             }
         }
     }

@@ -28,6 +28,7 @@ namespace CalvoLin.POS
                 {
                     return new PositouchOrderCreator { Settings = positouchSettings };
                 }
+                return null;
             }
 
             if (Settings.Instance.PosType == "micros3700")
@@ -80,6 +81,7 @@ namespace CalvoLin.POS
                 {
                     return new Micros3700DataUpdater() { RestaurantId = restaurantId, Secret = secret, Settings = micros };
                 }
+                return null;
             }
             if (Settings.Instance.PosType == "microssimphony")
             {
@@ -88,6 +90,7 @@ namespace CalvoLin.POS
                 {
                     return new MicrosSimphonyDataUpdater(settings);
                 }
+                return null;
             }
             if (Settings.Instance.PosType == "positouch")
             {
@@ -96,6 +99,7 @@ namespace CalvoLin.POS
                 {
                     return new PositouchDataUpdater() { RestaurantId = restaurantId, Secret = secret,Settings=positouchSettings };
                 }
+                return null;
             }
             if (Settings.Instance.PosType == "speedline")
             {

@@ -329,9 +329,11 @@ namespace CalvoLin.POS
                 this.restaurantId = value;
                 // Assigning RestaurantId asks the service for the POS type at once, which can
                 // block this thread for up to 50 attempts with 500 ms pauses. While Secret is
-                // still blank, as can happen while JSON is being read, the lookup returns null and
-                // PosType is cleared.
-                this.PosType = this.GetPosType();
+                // still blank, as can happen while JSON is being read, or the service can't be
+                // reached, the lookup returns null and PosType keeps its value.
+                string type = this.GetPosType();
+                if (type != null)
+                    this.PosType = type;
                 this.OnPropertyChanged("RestaurantId");
             }
         }
@@ -545,11 +547,10 @@ namespace CalvoLin.POS
                     instance.additionalRestaurantSettingsMap = new Dictionary<string, AdditionalRestaurantSettings>();
                     foreach (var additionalRestaurantSettings in instance.AdditionalRestaurantSettings)
                     {
-                        // Entries with a null RestaurantId are skipped. A duplicate RestaurantId
-                        // makes Add throw ArgumentException, leaving Load stopped with the map
-                        // partly built.
+                        // Entries with a null RestaurantId are skipped. Of entries with the same
+                        // RestaurantId, the last one is kept in the map.
                         if (additionalRestaurantSettings.RestaurantId != null)
-                            instance.additionalRestaurantSettingsMap.Add(additionalRestaurantSettings.RestaurantId, additionalRestaurantSettings);
+                            instance.additionalRestaurantSettingsMap[additionalRestaurantSettings.RestaurantId] = additionalRestaurantSettings;
                     }
                 }
                 else
@@ -575,8 +576,8 @@ namespace CalvoLin.POS
                 return null;
 
             // Up to 50 attempts 500 ms apart take about 25 seconds plus request time when the
-            // service cannot be reached. Only WebException is retried; any other exception
-            // propagates to the caller.
+            // service cannot be reached. Only WebException is retried, and not a rejection (4xx),
+            // which gives null at once; any other exception propagates to the caller.
             for (int i = 0; i < 50; i++)
             {
                 using (WebClient client = new WebClient())
@@ -587,8 +588,11 @@ namespace CalvoLin.POS
                         // The raw response body becomes the POS type unchanged.
                         return response;
                     }
-                    catch (WebException)
+                    catch (WebException ex)
                     {
+                        var response = ex.Response as HttpWebResponse;
+                        if (response != null && (int)response.StatusCode < 500)
+                            return null;
                         Thread.Sleep(500);
                     }
                 }

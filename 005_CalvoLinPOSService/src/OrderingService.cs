@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.ServiceProcess;
 using System.Threading;
 using System.Timers;
@@ -88,7 +89,7 @@ namespace CalvoLin.POSService {
       configWatcher.NotifyFilter = (NotifyFilters.FileName | NotifyFilters.Size | NotifyFilters.LastWrite);
       configWatcher.EnableRaisingEvents = true;
       // Editing settings.js re-runs the whole Initialize. A single save can raise Changed more
-      // than once.
+      // than once, on several threads; Initialize is synchronized, so those runs take turns.
       configWatcher.Changed += (sender, eventArgs) => Initialize();
       // Setup the event handler for Creates and Renames.  
       menuWatcher.Created += MenuUpdated;
@@ -304,6 +305,7 @@ namespace CalvoLin.POSService {
       }
     }
 
+    [MethodImpl(MethodImplOptions.Synchronized)]
     private void Initialize() {
       EventLog.WriteEntry("Initializing ordering integration service");
 
@@ -319,6 +321,9 @@ namespace CalvoLin.POSService {
         EventLog.WriteEntry("Watching Menu Directory: " + Settings.Instance.MenuPath);
       }
 
+      // The previous load's watchers are released before this load's take their place.
+      foreach (var oldWatcher in additionalFileSystemWatchers.Values) oldWatcher.Dispose();
+      additionalFileSystemWatchers.Clear();
       if (Settings.Instance.AdditionalRestaurantSettings != null) {
         foreach (var settings in Settings.Instance.AdditionalRestaurantSettings.Where(s => s.IsValid)) {
           if (!string.IsNullOrWhiteSpace(settings.MenuPath)) {
@@ -458,7 +463,8 @@ namespace CalvoLin.POSService {
 
     /// <summary>
     /// Fetchers are stopped and timers are disposed. Creators and updaters are only dropped, and
-    /// the additional collections are replaced with empty ones.
+    /// the additional collections are replaced with empty ones; the additional menu watchers,
+    /// which Initialize has just made by then, are replaced by the next Initialize.
     /// </summary>
     private void DestroyServiceObjects() {
       if (fetcher != null) {
@@ -496,7 +502,6 @@ namespace CalvoLin.POSService {
 
       additionalOrderCreators = new Dictionary<string, IOrderCreator>();
       additionalDataUpdaters = new Dictionary<string, IDataUpdater>();
-      additionalFileSystemWatchers = new Dictionary<string, FileSystemWatcher>();
 
       if (serviceTimer != null) {
         serviceTimer.Stop();

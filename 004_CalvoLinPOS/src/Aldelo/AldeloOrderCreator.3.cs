@@ -18,6 +18,10 @@ namespace CalvoLin.POS.Aldelo
             XElement xdoc = XElement.Parse(xml);
 
             XElement customerId = xdoc.Descendants("CustomerID").FirstOrDefault();
+            // Without a phone number no stored customer is the order's: a new one is made, and the
+            // second call takes the newest customer, the one just made.
+            if (CustomerPhone(order) == string.Empty)
+                customerId = isSecondCall ? xdoc.Descendants("CustomerID").OrderBy(c => (int)c).LastOrDefault() : null;
 
             if (customerId == null)
             {
@@ -64,8 +68,8 @@ namespace CalvoLin.POS.Aldelo
             {
                 var custId = (int)customerId;
 
-                //update the DeliveryAddress of the customer if it wasn't a second call
-                if (!isSecondCall)
+                //update the DeliveryAddress of the customer if it wasn't a second call and the order has one
+                if (!isSecondCall && !string.IsNullOrWhiteSpace(order.CustomerAddress))
                 {
                     ((dynamic)_api).ExecuteSQL(string.Format("update CustomerFiles set DeliveryAddress = '{0}' where CustomerID = {1}", order.CustomerAddress.EscapeQueryParam(), custId));
                 }

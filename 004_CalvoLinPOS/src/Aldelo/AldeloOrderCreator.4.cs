@@ -249,9 +249,10 @@ namespace CalvoLin.POS.Aldelo
                                     String.Empty, 0, -1, ref trans) != true)
                                 {
                                     Error("Error adding custom checkout field notes to order.");
-                                    // Returning here leaves the order unsaved and the application
-                                    // still silent, because the catch-all handler below only runs
-                                    // on exceptions.
+                                    // Returning here leaves the order unsaved; the application is
+                                    // made visible again, as the catch-all handler below does on
+                                    // exceptions.
+                                    _api.MakeApplicationSilent(false);
                                     return false;
                                 }
                             }
@@ -277,6 +278,7 @@ namespace CalvoLin.POS.Aldelo
                                 String.Empty, 0, -1, ref trans) != true)
                         {
                             Error("Error adding convenience fee to order.");
+                            _api.MakeApplicationSilent(false);
                             return false;
                         }
                     }
@@ -289,6 +291,7 @@ namespace CalvoLin.POS.Aldelo
                                 String.Empty, 0, -1, ref trans) != true)
                             {
                                 Error("Error adding convenience fee to order.");
+                                _api.MakeApplicationSilent(false);
                                 return false;
                             }
                         }
@@ -320,8 +323,8 @@ namespace CalvoLin.POS.Aldelo
                 }
 
                 // Each checkout field is entered in chunks of up to 40 characters, each chunk as a
-                // note item. A failed add here is reported, but processing continues, unlike item
-                // notes.
+                // note item. A failed add here is reported and its chunk skipped, so no other line's
+                // note is overwritten, but processing continues, unlike item notes.
                 if (!string.IsNullOrWhiteSpace(order.Fields))
                 {
                     foreach (string orderFields in order.CheckoutFields)
@@ -335,6 +338,7 @@ namespace CalvoLin.POS.Aldelo
                                     String.Empty, 0, -1, ref trans) != true)
                                 {
                                     Error("Error adding custom checkout field notes to order.");
+                                    continue;
                                 }
                             }
                             catch (ArgumentException)
@@ -346,6 +350,7 @@ namespace CalvoLin.POS.Aldelo
                                         String.Empty, 0, -1, ref trans) != true)
                                     {
                                         Error("Error adding custom checkout field notes to order.");
+                                        continue;
                                     }
                                 }
                                 catch (Exception)
@@ -368,7 +373,7 @@ namespace CalvoLin.POS.Aldelo
                 }
 
                 bool showDialog = false;
-                // A save failure is only reported, and payment and printing still run afterwards.
+                // A save failure is reported and stops the order before payment and printing.
                 if (orderEntry.SaveOrder(false, ref showDialog))
                 {
                     string orderId = orderEntry.GetOrderID().ToString();
@@ -385,6 +390,8 @@ namespace CalvoLin.POS.Aldelo
                 else
                 {
                     Error("Order Save Failed for Order Id " + order.Id);
+                    _api.MakeApplicationSilent(false);
+                    return false;
                 }
 
                 // Any Paid value other than "0" counts as paid.
@@ -603,8 +610,8 @@ namespace CalvoLin.POS.Aldelo
                 throw;
             }
 
-            // A true result covers skipped items, unmatched options and failed saves, which are
-            // only reported through Error.
+            // A true result covers skipped items and unmatched options, which are only reported
+            // through Error.
             return true;
             
         }

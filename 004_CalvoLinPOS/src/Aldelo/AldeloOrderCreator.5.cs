@@ -28,14 +28,14 @@ namespace CalvoLin.POS.Aldelo
             if (useWebPrice)
             {
                 // qty and outTran are passed by ref because the register call writes them back. A
-                // false return is reported through Error, but the item's price is still adjusted
-                // and the receipt updated.
+                // false return is reported through Error, and no price is adjusted, since the last
+                // line is then another item's; the receipt is still updated.
                 if (_oe.MenuItemIncrement(itemId, 0, false, ref qty, false, string.Empty, 0, basePrice, ref outTran) != true)
                     Error(String.Format("Error adding item {0} to order {1}", item.PosId, order.Id));
-
                 // The price adjustment targets the last transaction index, so it must run right
                 // after MenuItemIncrement, before anything else is added to the order.
-                _oe.AdjustItemPrice(_oe.GetLastTransactionIndex(), basePrice);
+                else
+                    _oe.AdjustItemPrice(_oe.GetLastTransactionIndex(), basePrice);
 
 
                 // Update guest check to review any changes to order.

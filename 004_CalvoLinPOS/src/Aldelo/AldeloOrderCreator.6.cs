@@ -25,10 +25,11 @@ namespace CalvoLin.POS.Aldelo
                     // e.g. width 10 from 0 checks index 10, so the chunk can be a full 10
                     // characters.
                     int spaceIndex = text.LastIndexOf(" ", Math.Min(text.Length, i + length));
-                    string section = text.Substring(i, (spaceIndex - i <= 0 ? text.Length : spaceIndex) - i);
-                    // The +1 steps past the space at the cut, so no chunk starts with a space;
-                    // line 17 makes sure only one space sits there.
-                    i += section.Length + 1;
+                    // With no space inside the window the word is cut at the width.
+                    string section = text.Substring(i, (spaceIndex - i <= 0 ? i + length : spaceIndex) - i);
+                    // The +1 steps past a space at the cut, so no chunk starts with a space; the
+                    // Regex.Replace above makes sure only one space sits there.
+                    i += section.Length + (text[i + section.Length] == ' ' ? 1 : 0);
                     yield return section;
                 }
             }

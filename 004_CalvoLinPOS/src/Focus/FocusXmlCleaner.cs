@@ -45,9 +45,15 @@ namespace CalvoLin.POS.Focus
                             break;
 
                         var nextModEnding = xml.IndexOf("</Modifier>", index, StringComparison.Ordinal);
-                        // The span runs from the nearest preceding <Modifier> to the next
-                        // </Modifier>; a match outside any modifier gives no span.
+                        // The span runs from the nearest preceding <Modifier> that is still open
+                        // to its own </Modifier>; a match outside any modifier gives no span.
                         var lastModStart = xml.LastIndexOf("<Modifier>", index, StringComparison.Ordinal);
+                        if (xml.LastIndexOf("</Modifier>", index, StringComparison.Ordinal) > lastModStart)
+                            lastModStart = -1;
+                        // Each modifier opened inside this one closes first, which moves the end
+                        // on by one closing tag.
+                        for (var open = xml.IndexOf("<Modifier>", index, StringComparison.Ordinal); lastModStart != -1 && open != -1 && open < nextModEnding; open = xml.IndexOf("<Modifier>", open + 1, StringComparison.Ordinal))
+                            nextModEnding = xml.IndexOf("</Modifier>", nextModEnding + 1, StringComparison.Ordinal);
 
                         if (nextModEnding != -1 && lastModStart != -1 && nextModEnding > lastModStart) 
                             xmlEnclosings.Add(new Tuple<int, int>(lastModStart, nextModEnding));
@@ -56,8 +62,9 @@ namespace CalvoLin.POS.Focus
                             break;
 
                         // Searching resumes after this modifier, so several matches inside one
-                        // modifier produce one span.
-                        curIndex = nextModEnding;
+                        // modifier produce one span; after a match outside any modifier it
+                        // resumes right behind the match.
+                        curIndex = lastModStart == -1 ? index + 1 : nextModEnding;
                     }
                 }
             }
@@ -65,9 +72,10 @@ namespace CalvoLin.POS.Focus
             if (!xmlEnclosings.Any())
                 return xml;
 
-            // The same modifier can be found by different suffix/tag pairs; duplicates are removed
-            // and spans sorted so the text between them can be copied in order.
-            xmlEnclosings = xmlEnclosings.Distinct().OrderBy(t => t.Item1).ToList();
+            // The same modifier can be found by different suffix/tag pairs; duplicates and spans
+            // inside another span are removed, and spans sorted so the text between them can be
+            // copied in order.
+            xmlEnclosings = xmlEnclosings.Distinct().Where(t => !xmlEnclosings.Any(o => o.Item1 < t.Item1 && o.Item2 > t.Item2)).OrderBy(t => t.Item1).ToList();
 
             // Go through the xmlEnclosings and remove the characters we want to remove
             var ret = new StringBuilder();

@@ -85,7 +85,7 @@ namespace CalvoLin.POS.POSitouch
                 var proc = new Process();
                 proc.StartInfo.WorkingDirectory = "C:\\SC\\";
                 proc.StartInfo.FileName = "INDATXML.EXE";
-                proc.StartInfo.Arguments = "-menu -o " + newPath;
+                proc.StartInfo.Arguments = "-menu -o \"" + newPath + "\"";
                 proc.Start();
                 // Waits at most 30 seconds for the export tool; if it is still running it is
                 // killed so the upload below is never blocked by a hung export.
@@ -96,8 +96,9 @@ namespace CalvoLin.POS.POSitouch
 
                 proc.Close();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                logger.ErrorException("Error exporting the POSitouch menu", ex);
             }
 
             try

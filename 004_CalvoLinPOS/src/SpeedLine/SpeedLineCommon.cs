@@ -32,8 +32,10 @@ namespace CalvoLin.POS.SpeedLine
             var station = string.IsNullOrWhiteSpace(settings.Station) ? "localhost" : settings.Station;
             var port = settings.PortNumber > 0 ? settings.PortNumber : 12480;
             using (var client = new TcpClient(station, port))
+            // The station's certificate must be trusted by the machine, or be the certificate of
+            // the External Source Certificate file itself.
             using (SslStream sslStream = new SslStream(client.GetStream(), false,
-                (sender, cert, chain, sslPolicyErrors) => true))
+                (sender, cert, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None || cert.GetCertHashString() == certificate.GetCertHashString()))
             {
                 SecurityHelper.EnableLatestTls();
 
