@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using CalvoLin.Core;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -32,8 +34,12 @@ namespace CalvoLin.Tests
         [Fact]
         public void MaterializeOrderReadsTheBranchesOfItsFields()
         {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            // A machine whose decimal separator is a comma.
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
             var order = Materialize(Minimal + ", \"pending_capture\": false, \"tip\": \" \", \"delivery_fee\": \"2.5\", \"display_type\": \" \", \"type\": \"delivery\", \"submitted\": 3600, \"payments\": {\"gc\": 4}," +
                 " \"items\": [{\"quantity\": \"2\", \"price\": 1, \"total_price\": 2, \"options\": [{\"name\": \"A\", \"price\": \"\", \"quantity\": \"2\"}, {\"name\": \"B\", \"price\": \"1.50\", \"quantity\": 3}]}]}");
+            Thread.CurrentThread.CurrentCulture = culture;
             Assert.True(order.PendingCapture);
             Assert.Equal(0m, order.Tip);
             Assert.Equal(2.5m, order.DeliveryFee);

@@ -72,17 +72,29 @@ namespace CalvoLin.Tests
         {
             var settings = PosFactory.GetPosSettings<CalvoLin.Micros3700.MicrosSettings>("r4", "secret4");
             var p = new CalvoLin.Micros3700.POSInterface();
-            var order = Order("\"type\": \"takeout\", \"items\": [{\"name\": \"Pizza\", \"quantity\": 1, \"pos\": \"101~~~~2\", \"price\": 14, \"total_price\": 14, \"options\": [{\"name\": \"Anchovy\", \"pos\": \"777\", \"price\": \"0.75\"}, {\"name\": \"Pepperoni\", \"pos\": \"201~~~~2\"}]}]");
+            var order = Order("\"type\": \"takeout\", \"items\": [{\"name\": \"Pizza\", \"quantity\": 2, \"pos\": \"101~~~~2\", \"price\": 14, \"total_price\": 28, \"options\": [{\"name\": \"Anchovy\", \"pos\": \"777\", \"price\": \"0.75\"}, {\"name\": \"Pepperoni\", \"pos\": \"201~~~~2\", \"quantity\": 2}]}]");
             var check = p.AddToOrder(p.CreateNewCheck(settings, order, ""), order, settings);
-            var request = File.ReadAllText(Directory.GetFiles(Path.Combine(pos.Data, "res")).OrderBy(f => f).Last());
-            Assert.Contains("<MiObjectNum>101</MiObjectNum><MiMenuLevel>2</MiMenuLevel>", request.Replace("\r", "").Replace("\n", "").Replace(" ", ""));
-            Assert.Contains("<MiObjectNum>901</MiObjectNum><MiMenuLevel>1</MiMenuLevel><MiOverridePrice>0.75</MiOverridePrice><MiWeight/><MiReference>Anchovy</MiReference>", request.Replace("\r", "").Replace("\n", "").Replace(" ", "").Replace("<MiWeight></MiWeight>", "<MiWeight/>"));
+            var request = File.ReadAllText(Directory.GetFiles(Path.Combine(pos.Data, "res")).OrderBy(f => f).Last()).Replace("\r", "").Replace("\n", "").Replace(" ", "").Replace("<MiWeight></MiWeight>", "<MiWeight/>");
+            Func<string, int> count = text => request.Split(new[] { text }, StringSplitOptions.None).Length - 1;
+            Assert.Equal(2, count("<MiObjectNum>101</MiObjectNum><MiMenuLevel>2</MiMenuLevel>"));
+            // Every unit of the item takes the exception option with its name and price, and the level of each Pepperoni.
+            Assert.Equal(2, count("<MiObjectNum>901</MiObjectNum><MiMenuLevel>1</MiMenuLevel><MiOverridePrice>0.75</MiOverridePrice><MiWeight/><MiReference>Anchovy</MiReference>"));
+            Assert.Equal(4, count("<MiObjectNum>201</MiObjectNum><MiMenuLevel>2</MiMenuLevel>"));
 
+            // A gift card that pays the whole order posts no card payment, so no online service charge either.
+            settings.GiftCardTenderTypeId = 202;
+            settings.OnlineSvcChargeId = 30;
+            Assert.Single(p.NotifyPayment(check, settings, Order("\"paid\": \"1\", \"total_amount\": 28, \"payments\": {\"gc\": 28}, \"items\": []")));
+
+            // A DSP delivery fee goes to the DSP fee service alone, not also to the DSP fee item.
             settings.ExceptionOptionId = 0;
-            order = Order("\"type\": \"takeout\", \"items\": [{\"name\": \"Pizza\", \"quantity\": 1, \"pos\": \"101\", \"price\": 10, \"total_price\": 10, \"options\": [{\"name\": \"Anchovy\", \"pos\": \"777\"}]}]");
+            settings.DSPDeliveryFeeServiceId = 20;
+            settings.DSPDeliveryFeeItemId = 905;
+            order = Order("\"type\": \"delivery\", \"delivery_type\": \"dsp\", \"delivery_fee\": 3, \"items\": [{\"name\": \"Pizza\", \"quantity\": 1, \"pos\": \"101\", \"price\": 10, \"total_price\": 10, \"options\": [{\"name\": \"Anchovy\", \"pos\": \"777\"}]}]");
             p.AddToOrder(check, order, settings);
             request = File.ReadAllText(Directory.GetFiles(Path.Combine(pos.Data, "res")).OrderBy(f => f).Last());
             Assert.DoesNotContain("<MiObjectNum>901</MiObjectNum>", request);
+            Assert.DoesNotContain("<MiObjectNum>905</MiObjectNum>", request);
         }
 
         [Fact]
@@ -137,12 +149,18 @@ namespace CalvoLin.Tests
             var settings = PosFactory.GetPosSettings<SimphonySettings>("r5", "secret5");
             settings.ModifierPrefixes = new Dictionary<string, int>() { { "Extra", 301 } };
             var p = new SimphonyInterface(settings);
-            var order = Order("\"type\": \"takeout\", \"items\": [{\"name\": \"Pizza\", \"quantity\": 1, \"pos\": \"101\", \"price\": 14, \"total_price\": 14, \"options\": [{\"name\": \"Extra Cheese\", \"pos\": \"202\"}, {\"name\": \"Anchovy\", \"pos\": \"777\"}]}, {\"name\": \"Mystery\", \"quantity\": 1, \"pos\": \"555\", \"price\": 2, \"total_price\": 2, \"options\": []}]");
-            var items = (List<SimphonyPosApi_MenuItem>)Invoke(typeof(SimphonyInterface), p, "GetMenuItemList", order, settings);
-            Assert.Equal(new[] { 101, 900 }, items.Select(i => i.MenuItem.MiObjectNum));
-            Assert.Equal(1, items[0].MenuItem.MiMenuLevel);
-            Assert.Equal("Mystery", items[1].MenuItem.MiReference);
-            Assert.Equal(new[] { 301, 202, 901 }, items[0].Condiments.Select(c => c.MiObjectNum));
+            var order = Order("\"type\": \"takeout\", \"items\": [{\"name\": \"Pizza\", \"quantity\": 2, \"pos\": \"101~~~~2\", \"price\": 14, \"total_price\": 28, \"options\": [{\"name\": \"Extra Cheese\", \"pos\": \"202~~~~2\"}, {\"name\": \"Anchovy\", \"pos\": \"777\", \"price\": \"0.75\"}]}, {\"name\": \"Mystery\", \"quantity\": 1, \"pos\": \"555\", \"price\": 2, \"total_price\": 2, \"options\": []}]");
+            // A second call on the same order, as subtotals before the check take, gives the same list.
+            foreach (var items in new[] { 1, 2 }.Select(n => (List<SimphonyPosApi_MenuItem>)Invoke(typeof(SimphonyInterface), p, "GetMenuItemList", order, settings)))
+            {
+                Assert.Equal(new[] { 101, 101, 900 }, items.Select(i => i.MenuItem.MiObjectNum));
+                Assert.Equal(new[] { 2, 2, 1 }, items.Select(i => i.MenuItem.MiMenuLevel));
+                Assert.Equal("Mystery", items[2].MenuItem.MiReference);
+                Assert.Equal("2.00", items[2].MenuItem.MiOverridePrice);
+                Assert.All(items.Take(2), i => Assert.Equal(new[] { 301, 202, 901 }, i.Condiments.Select(c => c.MiObjectNum)));
+                Assert.All(items.Take(2), i => Assert.Equal(new[] { 1, 2, 1 }, i.Condiments.Select(c => c.MiMenuLevel)));
+                Assert.All(items.Take(2), i => Assert.Equal("Anchovy 0.75", i.Condiments[2].MiReference + " " + i.Condiments[2].MiOverridePrice));
+            }
         }
     }
 }

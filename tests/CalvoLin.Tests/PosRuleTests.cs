@@ -29,6 +29,12 @@ namespace CalvoLin.Tests
             Assert.DoesNotContain("\u001e", xml);
             Assert.Contains("<PLU>Cheese</PLU>", xml);
             Assert.Contains("<Note>Sub-Sub</Note>", xml);
+
+            xml = new FocusXmlCleaner().CleanFocusXml("<Order><Item><Modifier><PLU>Cheese</PLU></Modifier><MenuItemPLU>Crust-Sub</MenuItemPLU><Note>keep</Note><Modifier><PLU>Ham</PLU></Modifier></Item></Order>");
+            Assert.Contains("<Note>keep</Note>", xml);
+            Assert.Contains("Ham", xml);
+            xml = new FocusXmlCleaner().CleanFocusXml("<Order><Item><Modifier><PLU>Bacon-Extra</PLU><Modifier><PLU>Onion-Sub</PLU></Modifier><Note>x</Note></Modifier><Modifier><PLU>Cheese</PLU></Modifier></Item></Order>");
+            Assert.Equal("<Order><Item><Modifier><PLU>Cheese</PLU></Modifier></Item></Order>", xml.Replace("\r", "").Replace("\n", "").Replace(" ", ""));
         }
 
         [Fact]
@@ -38,6 +44,8 @@ namespace CalvoLin.Tests
             Assert.Empty(AldeloOrderCreator.SplitString("", 3));
             var byLength = (IEnumerable<string>)typeof(AldeloOrderCreator).GetMethod("SplitByLength", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { "ring  the bell twice", 10 });
             Assert.Equal(new[] { "ring the", "bell twice" }, byLength.ToList());
+            byLength = (IEnumerable<string>)typeof(AldeloOrderCreator).GetMethod("SplitByLength", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { "abcdefghijkl mn", 5 });
+            Assert.Equal(new[] { "abcde", "fghij", "kl mn" }, byLength.ToList());
         }
 
         [Fact]
@@ -65,11 +73,15 @@ namespace CalvoLin.Tests
             Assert.Equal("secret8", Settings.Instance.GetSecret("r2"));
             Assert.Equal("secret8", Settings.Instance.GetSecret("r9"));
             Assert.Equal("focus", Settings.Instance.PosType);
+            Assert.Equal(new[] { true, false }, Settings.Instance.AdditionalRestaurantSettings.Select(s => s.IsValid));
             Assert.False(Settings.Instance.IsValid);
             PosTests.UseSettings("{\"RestaurantId\": \"r8\", \"Secret\": \"secret8\", \"OrdersPath\": \"/tmp\"}");
             Assert.True(Settings.Instance.IsValid);
             PosTests.UseSettings("{\"RestaurantId\": \"r2\"}");
             Assert.False(Settings.Instance.IsValid);
+            // The saved POS type stays when it can't be looked up.
+            PosTests.UseSettings("{\"PosType\": \"focus\", \"RestaurantId\": \"r8\"}");
+            Assert.Equal("focus", Settings.Instance.PosType);
         }
     }
 }

@@ -136,6 +136,9 @@ namespace CalvoLin.Tests
                 UseSettings("{\"RestaurantId\": \"" + e.Item1 + "\", \"Secret\": \"" + secret + "\", \"OrdersPath\": \"/tmp\"}");
                 Assert.Equal(e.Item2, PosFactory.GetOrderCreator(e.Item1, secret)?.GetType());
                 Assert.Equal(e.Item3, PosFactory.GetDataUpdater(e.Item1, secret)?.GetType());
+                // Without its settings a MICROS or POSitouch site gets no updater, not Aldelo's.
+                if (new[] { "r4", "r5", "r7" }.Contains(e.Item1))
+                    Assert.Null(PosFactory.GetDataUpdater(e.Item1, "wrong"));
             }
             Assert.Equal(5, ((AldeloOrderCreator)PosFactory.GetOrderCreator("r9", "secret9")).Settings.EmployeeId);
         }

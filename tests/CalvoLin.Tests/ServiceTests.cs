@@ -106,5 +106,29 @@ namespace CalvoLin.Tests
             Assert.Equal("second menu", File.ReadAllText(Path.Combine(menu, "Processed", "menu (1).txt")));
             Assert.Contains(hub.Files("s3", "orderhub-menus", "r2"), f => File.ReadAllText(f) == "first menu");
         }
+
+        [Fact]
+        public void ReloadsLeaveOneWatcherAndEachRestaurantsFetcherMarksItsOrders()
+        {
+            var menu = OrderHub.NewFolder();
+            var uploads = hub.Files("s3", "orderhub-menus", "r3").Length;
+            // The first load writes the DeviceId into settings.js, which reloads the settings.
+            var service = new Service("{\"RestaurantId\": \"r1\", \"Secret\": \"secret1\", \"SecondRestaurantId\": \"r2\", \"DisableAutoUpdates\": true, " +
+                "\"AdditionalRestaurantSettings\": [{\"RestaurantId\": \"r3\", \"Secret\": \"secret3\", \"MenuPath\": \"" + menu + "\"}]}");
+            try
+            {
+                Thread.Sleep(3000);
+                hub.Post("stub/orders/r2", OrderHub.NewOrder("2401"));
+                Assert.Contains("r2 type=pos", OrderHub.WaitFor(() => hub.Read("completes", "2401")));
+                Drop(menu, "r3 menu");
+                Assert.NotNull(OrderHub.WaitFor(() => File.Exists(Path.Combine(menu, "Processed", "menu.txt")) ? "" : null, 40));
+                Thread.Sleep(3000);
+            }
+            finally
+            {
+                service.Stop();
+            }
+            Assert.Equal(uploads + 1, hub.Files("s3", "orderhub-menus", "r3").Length);
+        }
     }
 }
