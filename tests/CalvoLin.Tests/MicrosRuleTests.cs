@@ -89,12 +89,12 @@ namespace CalvoLin.Tests
             // A DSP delivery fee goes to the DSP fee service alone, not also to the DSP fee item.
             settings.ExceptionOptionId = 0;
             settings.DSPDeliveryFeeServiceId = 20;
-            settings.DSPDeliveryFeeItemId = 905;
+            settings.DSPDeliveryFeeItemId = 911;
             order = Order("\"type\": \"delivery\", \"delivery_type\": \"dsp\", \"delivery_fee\": 3, \"items\": [{\"name\": \"Pizza\", \"quantity\": 1, \"pos\": \"101\", \"price\": 10, \"total_price\": 10, \"options\": [{\"name\": \"Anchovy\", \"pos\": \"777\"}]}]");
             p.AddToOrder(check, order, settings);
             request = File.ReadAllText(Directory.GetFiles(Path.Combine(pos.Data, "res")).OrderBy(f => f).Last());
             Assert.DoesNotContain("<MiObjectNum>901</MiObjectNum>", request);
-            Assert.DoesNotContain("<MiObjectNum>905</MiObjectNum>", request);
+            Assert.DoesNotContain("<MiObjectNum>911</MiObjectNum>", request);
         }
 
         [Fact]

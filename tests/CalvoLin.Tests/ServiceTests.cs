@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using CalvoLin.POSService;
 using Xunit;
@@ -34,6 +35,14 @@ namespace CalvoLin.Tests
             public void Stop()
             {
                 OnStop();
+            }
+
+            /// <summary>
+            /// Reloads the settings, as the service does when settings.js changes.
+            /// </summary>
+            public void Reload()
+            {
+                typeof(OrderingService).GetMethod("Initialize", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(this, null);
             }
         }
 
@@ -112,14 +121,13 @@ namespace CalvoLin.Tests
         {
             var menu = OrderHub.NewFolder();
             var uploads = hub.Files("s3", "orderhub-menus", "r3").Length;
-            // The first load writes the DeviceId into settings.js, which reloads the settings.
             var service = new Service("{\"RestaurantId\": \"r1\", \"Secret\": \"secret1\", \"SecondRestaurantId\": \"r2\", \"DisableAutoUpdates\": true, " +
                 "\"AdditionalRestaurantSettings\": [{\"RestaurantId\": \"r3\", \"Secret\": \"secret3\", \"MenuPath\": \"" + menu + "\"}]}");
             try
             {
-                Thread.Sleep(3000);
                 hub.Post("stub/orders/r2", OrderHub.NewOrder("2401"));
                 Assert.Contains("r2 type=pos", OrderHub.WaitFor(() => hub.Read("completes", "2401")));
+                service.Reload();
                 Drop(menu, "r3 menu");
                 Assert.NotNull(OrderHub.WaitFor(() => File.Exists(Path.Combine(menu, "Processed", "menu.txt")) ? "" : null, 40));
                 Thread.Sleep(3000);
