@@ -151,8 +151,9 @@ namespace CalvoLin.Tests
             var p = new SimphonyInterface(settings);
             var order = Order("\"type\": \"takeout\", \"items\": [{\"name\": \"Pizza\", \"quantity\": 2, \"pos\": \"101~~~~2\", \"price\": 14, \"total_price\": 28, \"options\": [{\"name\": \"Extra Cheese\", \"pos\": \"202~~~~2\"}, {\"name\": \"Anchovy\", \"pos\": \"777\", \"price\": \"0.75\"}]}, {\"name\": \"Mystery\", \"quantity\": 1, \"pos\": \"555\", \"price\": 2, \"total_price\": 2, \"options\": []}]");
             // A second call on the same order, as subtotals before the check take, gives the same list.
-            foreach (var items in new[] { 1, 2 }.Select(n => (List<SimphonyPosApi_MenuItem>)Invoke(typeof(SimphonyInterface), p, "GetMenuItemList", order, settings)))
+            for (var call = 0; call < 2; call++)
             {
+                var items = (List<SimphonyPosApi_MenuItem>)Invoke(typeof(SimphonyInterface), p, "GetMenuItemList", order, settings);
                 Assert.Equal(new[] { 101, 101, 900 }, items.Select(i => i.MenuItem.MiObjectNum));
                 Assert.Equal(new[] { 2, 2, 1 }, items.Select(i => i.MenuItem.MiMenuLevel));
                 Assert.Equal("Mystery", items[2].MenuItem.MiReference);
