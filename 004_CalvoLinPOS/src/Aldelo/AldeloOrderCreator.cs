@@ -1,120 +1,94 @@
-using Newtonsoft.Json;
-using CalvoLin.Core;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using NLog;
+using CalvoLin.Core;
 
 namespace CalvoLin.POS.Aldelo
 {
+    /// <summary>
+    /// Enters orders into Aldelo through its COM API (AFR38.CAPIMethods and AFR38.COrderEntry).
+    /// The options come from the restaurant's AldeloSettings.
+    /// </summary>
     public partial class AldeloOrderCreator : IOrderCreator
     {
-        private int GetOnlineCategory(bool isSecondCall = false)
+        public event EventHandler<OrderCreationEventArgs> OnError;
+        public event EventHandler<OrderCreationEventArgs> OnMessage;
+
+        private dynamic _api;
+        private int employeeId;
+        private int convenienceFeeId;
+        private Dictionary<string, int> printerMappings;
+        private bool useWebPrices;
+        private bool usePosOptionPrices;
+        private bool processCreditAsAtm;
+        private bool closeCreditChecks;
+        private bool settleCreditChecks;
+        private bool autoPrintGuestReceipt;
+        private bool autoPrintKitchen;
+        private bool autoPrintBar;
+        private bool autoPrintPackager;
+        private bool autoPrintPizza;
+        private bool sendDeliveryFeeToDeliveryComp;
+        private bool sendAddressLine2ToDeliveryRemarks;
+
+        public AldeloSettings Settings { get; private set; }
+
+        public AldeloOrderCreator(AldeloSettings settings)
         {
-            var catsRes = _api.ExecuteGetXmlReturn("SELECT MenuCategoryID from MenuCategories where MenuCategoryText = 'Online Ordering'");
-            var catsXml = (string)_api.ToXml(catsRes);
-
-            var catIdEl = XElement.Parse(catsXml).Descendants("MenuCategoryID").FirstOrDefault();
-
-            if (catIdEl == null)
-            {
-                if (isSecondCall)
-                {
-                    logger.Error("Error creating online category");
-                    throw new Exception("Error creating online category");
-                }
-
-                _api.ExecuteSQL("insert into MenuCategories (MenuCategoryText, MenuCategoryInActive, RowGUID) values ('Online Ordering', True, '" + Guid.NewGuid().ToString() + "')");
-                return GetOnlineCategory(true);
-            }
-
-            return (int)catIdEl;
+            Settings = settings;
+            employeeId = settings.EmployeeId;
+            convenienceFeeId = settings.ConvenienceFeeId;
+            printerMappings = settings.PrinterSettings;
+            useWebPrices = settings.UseWebPrices;
+            usePosOptionPrices = settings.UsePosOptionPrices;
+            processCreditAsAtm = settings.ProcessCreditAsAtm;
+            closeCreditChecks = settings.CloseCreditChecks;
+            settleCreditChecks = settings.SettleCreditChecks;
+            autoPrintGuestReceipt = settings.AutoPrintGuestReceipt;
+            autoPrintKitchen = settings.AutoPrintKitchen;
+            autoPrintBar = settings.AutoPrintBar;
+            autoPrintPackager = settings.AutoPrintPackager;
+            autoPrintPizza = settings.AutoPrintPizza;
+            sendDeliveryFeeToDeliveryComp = settings.SendDeliveryFeeToDeliveryComp;
+            sendAddressLine2ToDeliveryRemarks = settings.SendAddressLine2ToDeliveryRemarks;
         }
 
-        private int GetOnlineGroup(bool isSecondCall = false)
+        /// <summary>
+        /// Runs a query through the COM API and returns its rows as XML, or null when the API cannot
+        /// be reached or the query fails.
+        /// </summary>
+        static XElement GetXmlData(string sql)
         {
-            var catsRes = _api.ExecuteGetXmlReturn("SELECT MenuGroupID from MenuGroups where MenuGroupText = 'Online Ordering'");
-            var catsXml = (string)_api.ToXml(catsRes);
-
-            var mgIdEl = XElement.Parse(catsXml).Descendants("MenuGroupID").FirstOrDefault();
-
-            if (mgIdEl == null)
+            try
             {
-                if (isSecondCall)
-                {
-                    logger.Error("Error creating menu group");
-                    throw new Exception("Error creating menu group");
-                }
-
-                _api.ExecuteSQL("insert into MenuGroups (MenuGroupText, DisplayIndex, MenuGroupInActive, RowGUID) values ('Online Ordering', -1, True, '" + Guid.NewGuid().ToString() + "')");
-                return GetOnlineGroup(true);
+                dynamic api = Activator.CreateInstance(Type.GetTypeFromProgID("AFR38.CAPIMethods", true));
+                var result = api.ExecuteGetXmlReturn(sql);
+                return XElement.Parse((string)api.ToXml(result));
             }
-
-            return (int)mgIdEl;
+            catch (Exception ex)
+            {
+                logger.ErrorException("Error reading Aldelo data: " + sql, ex);
+                return null;
+            }
         }
 
-        private int GetItemId(string name, bool isSecondCall = false)
+        /// <summary>
+        /// The menu as one category holding the active menu items and modifiers.
+        /// </summary>
+        public static Dictionary<int, PosMenuCategory> GetMenu()
         {
-            //only do this on the first pass
-            if (!isSecondCall)
-            {
-                name = name.Length > 22 ?
-                name.Substring(0, 22).EscapeQueryParam() :
-                name.EscapeQueryParam();
-            }
+            var category = new PosMenuCategory() { id = "0", name = "Aldelo Menu", items = new List<PosItem>(), modifiers = new List<PosItem>(), menu_items = new List<MenuItem>() };
+            foreach (var item in GetMenuItem())
+                category.AddItem(item.Item1.ToString(), item.Item2, null, false);
+            foreach (var modifier in GetMenuModifier())
+                category.AddItem(modifier.Item1.ToString(), modifier.Item2, null, true);
+            return new Dictionary<int, PosMenuCategory>() { { 0, category } };
+        }
 
-            var itemRes = _api.ExecuteGetXmlReturn("SELECT * from MenuItems where MenuItemText = '" + name + "'");
-            var itemXml = (string)_api.ToXml(itemRes);
-
-            XElement itemObj = XElement.Parse(itemXml);
-            var itemIdEl = itemObj.Descendants("MenuItemID").FirstOrDefault();
-
-            int onlineCategoryId = GetOnlineCategory();
-
-            if (itemIdEl == null)
-            {
-                if (isSecondCall)
-                {
-                    logger.Error("Error creating item");
-                    throw new Exception("Error creating item");
-                }
-
-                int printer = 2;
-                //check printer mappings
-                if (printerMappings != null && printerMappings.Any(m => name.ToLower().Contains(m.Key.ToLower())))
-                {
-                    printer = printerMappings.FirstOrDefault(m => name.ToLower().Contains(m.Key.ToLower())).Value + 1;
-                }
-
-                //need to insert the item before we have the GUID, so need to reselect
-                int onlineGroupId = GetOnlineGroup();
-
-                var query = "insert into MenuItems (MenuItemText, MenuCategoryID, MenuGroupID, DisplayIndex, DefaultUnitPrice, MenuItemNotification, MenuItemTaxable, MenuItemInActive, MenuItemType, RowGUID) values ('" + name + "', " + onlineCategoryId.ToString() + ", " + onlineGroupId.ToString() + ", -1, 0, " + printer.ToString() + ", True, True, 1, '" + Guid.NewGuid().ToString() + "')";
-
-                _api.ExecuteSQL(query);
-                return GetItemId(name, true);
-            }
-            else //verify category and route settings
-            {
-                int onlineItemCategory = (int)itemObj.Descendants("MenuCategoryID").FirstOrDefault();
-                if (onlineItemCategory == onlineCategoryId)
-                {
-                    int index = 2;
-                    //check printer mappings
-                    if (printerMappings != null && printerMappings.Any(m => name.ToLower().Contains(m.Key.ToLower())))
-                    {
-                        index = printerMappings.FirstOrDefault(m => name.ToLower().Contains(m.Key.ToLower())).Value + 1;
-                    }
-
-                    int id = (int)itemIdEl;
-
-                    var query = string.Format("update MenuItems set MenuItemTaxable = True, MenuItemNotification = {0} where MenuItemID = {1}", index, id);
-
-                    _api.ExecuteSQL(query);
-                }
-
-                return (int)itemIdEl;
-            }
+        public static IEnumerable<Tuple<int, string>> ListEmployees()
+        {
+            return GetEmployee().ToList();
         }
     }
 }
