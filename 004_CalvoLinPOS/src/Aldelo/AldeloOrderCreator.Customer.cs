@@ -11,7 +11,7 @@ namespace CalvoLin.POS.Aldelo
     {
         int FindOrUpdateCustomer(Order order, bool isSecondCall = false)
         {
-            dynamic result = ((dynamic)_api).ExecuteGetXmlReturn(string.Format("SELECT * from CustomerFiles where PhoneNumber = '{0}'", CustomerPhone(order).EscapeQueryParam()));
+            dynamic result = _api.ExecuteGetXmlReturn(string.Format("SELECT * from CustomerFiles where PhoneNumber = '{0}'", CustomerPhone(order).EscapeQueryParam()));
 
             string xml = (string)result.ToXml();
 
@@ -29,7 +29,7 @@ namespace CalvoLin.POS.Aldelo
                     order.CustomerAddress = "No Address";
                 }
 
-                dynamic result2 = ((dynamic)_api).ExecuteGetXmlReturn("select PremiseZipCode from GeneralSettings");
+                dynamic result2 = _api.ExecuteGetXmlReturn("select PremiseZipCode from GeneralSettings");
 
                 string xml2 = (string)result2.ToXml();
 
@@ -60,7 +60,7 @@ namespace CalvoLin.POS.Aldelo
                     throw new Exception("Error creating customer, query: " + query);
                 }
 
-                ((dynamic)_api).ExecuteSQL(query);
+                _api.ExecuteSQL(query);
 
                 return FindOrUpdateCustomer(order, true);
             }
@@ -71,7 +71,7 @@ namespace CalvoLin.POS.Aldelo
                 //update the DeliveryAddress of the customer if it wasn't a second call and the order has one
                 if (!isSecondCall && !string.IsNullOrWhiteSpace(order.CustomerAddress))
                 {
-                    ((dynamic)_api).ExecuteSQL(string.Format("update CustomerFiles set DeliveryAddress = '{0}' where CustomerID = {1}", order.CustomerAddress.EscapeQueryParam(), custId));
+                    _api.ExecuteSQL(string.Format("update CustomerFiles set DeliveryAddress = '{0}' where CustomerID = {1}", order.CustomerAddress.EscapeQueryParam(), custId));
                 }
 
                 return custId;

@@ -96,9 +96,9 @@ namespace CalvoLin.POS.Aldelo
             try
             {
                 dynamic obj = Activator.CreateInstance(type);
-                Type dispatchFileType = DispatchUtility.GetType(obj, true);
-                var restaurantId = Settings?.RestaurantId ?? null;
-                var methods = dispatchFileType.GetMethods();
+                Type dispatchType = DispatchUtility.GetType(obj, true);
+                var restaurantId = Settings?.RestaurantId;
+                var methods = dispatchType.GetMethods();
 
                 foreach (var method in methods)
                 {
@@ -111,21 +111,21 @@ namespace CalvoLin.POS.Aldelo
         static IEnumerable<Tuple<int, string>> GetEmployee()
         {
             // Only active employees are returned, each with first and last name joined by a space.
-            var xml = GetXmlData(string.Format("SELECT EmployeeID, (FirstName + ' ' + LastName) AS EmployeeName FROM EmployeeFiles WHERE EmployeeInActive=False"));
+            var xml = GetXmlData("SELECT EmployeeID, (FirstName + ' ' + LastName) AS EmployeeName FROM EmployeeFiles WHERE EmployeeInActive=False");
             if (xml == null)
                 yield break;
 
-            var emplyeeRows = xml.Descendants("DataRow");
-            foreach (var dataRow in emplyeeRows)
+            var employeeRows = xml.Descendants("DataRow");
+            foreach (var dataRow in employeeRows)
             {
-                var employeeName = dataRow.Descendants("EmployeeID").FirstOrDefault();
+                var employeeId = dataRow.Descendants("EmployeeID").FirstOrDefault();
 
                 
-                var gatewayName = dataRow.Descendants("EmployeeName").FirstOrDefault();
+                var employeeName = dataRow.Descendants("EmployeeName").FirstOrDefault();
                 // Rows missing either column are skipped instead of failing the whole sequence.
-                if (employeeName == null || gatewayName == null) continue;
+                if (employeeId == null || employeeName == null) continue;
 
-                yield return new Tuple<int, string>((int)employeeName, (string)gatewayName);
+                yield return new Tuple<int, string>((int)employeeId, (string)employeeName);
             }
         }
 
@@ -139,12 +139,12 @@ namespace CalvoLin.POS.Aldelo
             var itemRows = xml.Descendants("DataRow");
             foreach (var dataRow in itemRows)
             {
-                var placeName = dataRow.Descendants("MenuItemID").FirstOrDefault();
+                var itemId = dataRow.Descendants("MenuItemID").FirstOrDefault();
 
-                var gatewayName = dataRow.Descendants("MenuItemText").FirstOrDefault();
-                if (placeName == null || gatewayName == null) continue;
+                var itemText = dataRow.Descendants("MenuItemText").FirstOrDefault();
+                if (itemId == null || itemText == null) continue;
 
-                yield return new Tuple<int, string>((int)placeName, (string)gatewayName);
+                yield return new Tuple<int, string>((int)itemId, (string)itemText);
             }
         }
 
@@ -159,11 +159,11 @@ namespace CalvoLin.POS.Aldelo
             var modifierRows = xml.Descendants("DataRow");
             foreach (var dataRow in modifierRows)
             {
-                var restaurantId = dataRow.Descendants("MenuModifierID").FirstOrDefault();
-                var restaurantName = dataRow.Descendants("MenuModifierText").FirstOrDefault();
-                if (restaurantId == null || restaurantName == null) continue;
+                var modifierId = dataRow.Descendants("MenuModifierID").FirstOrDefault();
+                var modifierText = dataRow.Descendants("MenuModifierText").FirstOrDefault();
+                if (modifierId == null || modifierText == null) continue;
 
-                yield return new Tuple<int, string>((int)restaurantId, (string)restaurantName);
+                yield return new Tuple<int, string>((int)modifierId, (string)modifierText);
             }
         }
 

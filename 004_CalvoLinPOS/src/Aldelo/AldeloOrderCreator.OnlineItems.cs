@@ -33,10 +33,10 @@ namespace CalvoLin.POS.Aldelo
 
         private int GetOnlineGroup(bool isSecondCall = false)
         {
-            var catsRes = _api.ExecuteGetXmlReturn("SELECT MenuGroupID from MenuGroups where MenuGroupText = 'Online Ordering'");
-            var catsXml = (string)_api.ToXml(catsRes);
+            var groupsRes = _api.ExecuteGetXmlReturn("SELECT MenuGroupID from MenuGroups where MenuGroupText = 'Online Ordering'");
+            var groupsXml = (string)_api.ToXml(groupsRes);
 
-            var mgIdEl = XElement.Parse(catsXml).Descendants("MenuGroupID").FirstOrDefault();
+            var mgIdEl = XElement.Parse(groupsXml).Descendants("MenuGroupID").FirstOrDefault();
 
             if (mgIdEl == null)
             {

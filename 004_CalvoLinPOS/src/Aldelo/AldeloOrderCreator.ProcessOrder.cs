@@ -10,8 +10,8 @@ namespace CalvoLin.POS.Aldelo
     {
         public bool ProcessOrder(Order order)
         {
-            Type technologyType = Type.GetTypeFromProgID("AFR38.CAPIMethods");
-            _api = Activator.CreateInstance(technologyType);
+            Type apiType = Type.GetTypeFromProgID("AFR38.CAPIMethods");
+            _api = Activator.CreateInstance(apiType);
 
             // Preload and initialize
             try
@@ -78,7 +78,7 @@ namespace CalvoLin.POS.Aldelo
             try
             {
                 Message("Creating order with delivery charge: " + deliveryFee);
-                orderEntry.NewOrder(type, employeeId, false, 0, customerId, (float)deliveryFee, (float)deliveryCompFee, String.Empty, String.Empty);
+                orderEntry.NewOrder(type, employeeId, false, 0, customerId, deliveryFee, deliveryCompFee, String.Empty, String.Empty);
             }
             catch (Exception ex)
             {
@@ -98,8 +98,8 @@ namespace CalvoLin.POS.Aldelo
                     Message("Setting hold date: " + fireTime);
                 }
             
-                Type transactions = Type.GetTypeFromProgID("AFR38.COrderTransaction");
-                object trans = Activator.CreateInstance(transactions);
+                Type transactionType = Type.GetTypeFromProgID("AFR38.COrderTransaction");
+                object trans = Activator.CreateInstance(transactionType);
 
                 int noteItemId = GetNoteItemId(false);
             
@@ -179,7 +179,7 @@ namespace CalvoLin.POS.Aldelo
                         // GetLastTransactionIndex points at the most recently added line. That is
                         // why the note has to be set here, before any option or other item is
                         // added.
-                        orderEntry.SetShortNote(orderEntry.GetLastTransactionIndex(), item.Notes.Substring(0, item.Notes.Length));
+                        orderEntry.SetShortNote(orderEntry.GetLastTransactionIndex(), item.Notes);
                         orderEntry.UpdateGuestReceipt();
                     }
 
@@ -423,8 +423,8 @@ namespace CalvoLin.POS.Aldelo
                     Type settleType = Type.GetTypeFromProgID("AFR38.CSettleOrder");
                     dynamic settleOrder = Activator.CreateInstance(settleType);
 
-                    Type xType = Type.GetTypeFromProgID("AFR38.CEmployeeFile");
-                    object employeeFile = Activator.CreateInstance(xType);
+                    Type employeeFileType = Type.GetTypeFromProgID("AFR38.CEmployeeFile");
+                    object employeeFile = Activator.CreateInstance(employeeFileType);
 
                     // Load data
                     ((dynamic)employeeFile).LoadData(orderEntry.GetEmployeeID(), false);
@@ -462,7 +462,7 @@ namespace CalvoLin.POS.Aldelo
                 // not throw wins. Only the last failure is logged and rethrown.
                 if (autoPrintKitchen)
                 {
-                    VBA.Collection str = new VBACollection();
+                    VBA.Collection emptyCollection = new VBACollection();
                     try
                     {
                         try
@@ -505,14 +505,14 @@ namespace CalvoLin.POS.Aldelo
                                             try
                                             {
                                                 logger.Trace("Calling PrintKitchenReceipt 2");
-                                                orderEntry.PrintKitchenReceipt(ref str, 0);
+                                                orderEntry.PrintKitchenReceipt(ref emptyCollection, 0);
                                             }
                                             catch (Exception)
                                             {
                                                 try
                                                 {
                                                     logger.Trace("Calling PrintKitchenReceipt with 2015 interface 2");
-                                                    orderEntry.PrintKitchenReceipt(ref str, 0L);
+                                                    orderEntry.PrintKitchenReceipt(ref emptyCollection, 0L);
                                                 }
                                                 catch (Exception)
                                                 {
@@ -520,13 +520,13 @@ namespace CalvoLin.POS.Aldelo
                                                     {
                                                         logger.Trace(
                                                             "COM exception caught calling PrintKitchenReceipt with 2015 interface, trying with boolean + long 2");
-                                                        orderEntry.PrintKitchenReceipt(ref str, 0L, false);
+                                                        orderEntry.PrintKitchenReceipt(ref emptyCollection, 0L, false);
                                                     }
                                                     catch (Exception)
                                                     {
                                                         logger.Trace(
                                                             "COM exception caught calling PrintKitchenReceipt with 2015 interface, trying with boolean + int 2");
-                                                        orderEntry.PrintKitchenReceipt(ref str, 0, false);
+                                                        orderEntry.PrintKitchenReceipt(ref emptyCollection, 0, false);
                                                     }
                                                 }
                                             }
@@ -546,18 +546,18 @@ namespace CalvoLin.POS.Aldelo
                 // finally the active-orders collection.
                 if (autoPrintBar)
                 {
-                    VBA.Collection str = new VBACollection();
+                    VBA.Collection emptyCollection = new VBACollection();
                     try
                     {
                         try
                         {
-                            orderEntry.PrintBarReceipt(ref str, 0, true);
+                            orderEntry.PrintBarReceipt(ref emptyCollection, 0, true);
                         }
                         catch (Exception)
                         {
                             try
                             {
-                                orderEntry.PrintBarReceipt(ref str, 0L, true);
+                                orderEntry.PrintBarReceipt(ref emptyCollection, 0L, true);
                             }
                             catch (Exception)
                             {

@@ -45,9 +45,9 @@ namespace CalvoLin.POS.Aldelo {
         public static void Load(string path = "settings.js")
         {
             // The per-user file wins. When it exists, the program folder is never consulted.
-            var favoritesPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), path);
-            if (File.Exists(favoritesPath)) {
-                instance = JsonConvert.DeserializeObject<AldeloSettings>(File.ReadAllText(favoritesPath));
+            var appDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), path);
+            if (File.Exists(appDataPath)) {
+                instance = JsonConvert.DeserializeObject<AldeloSettings>(File.ReadAllText(appDataPath));
                 return;
             }
 
