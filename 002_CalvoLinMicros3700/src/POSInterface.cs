@@ -391,20 +391,20 @@ namespace CalvoLin.Micros3700
 
 				conn.Open();
 
-				foreach(var temp in order.Items)
+				foreach(var item in order.Items)
 				{
 					// The exception item replaces an unknown or non-main item. It posts at the
 					// order's own price, with the original name as its notes, so the check keeps
 					// the amount. Without an exception item configured, the line is dropped.
-					if(string.IsNullOrWhiteSpace(temp.PosId) || !IsValidItem(conn, temp.PosId, true))
+					if(string.IsNullOrWhiteSpace(item.PosId) || !IsValidItem(conn, item.PosId, true))
 					{
 						if(settings.ExceptionItemId > 0)
 						{
-							temp.PosId = settings.ExceptionItemId.ToString();
+							item.PosId = settings.ExceptionItemId.ToString();
 							// This stays true for every later item in the order once one exception
 							// item has been used.
 							overridePrice = true;
-							temp.Notes = temp.Name;
+							item.Notes = item.Name;
 						}
 						else
 						{
@@ -416,10 +416,10 @@ namespace CalvoLin.Micros3700
 					// is removed before the number is parsed. For example, "1205~~~~3" posts item
 					// 1205 at level 3.
 					var level = 1;
-					if(temp.PosId.Contains(levelSeparator))
+					if(item.PosId.Contains(levelSeparator))
 					{
-						var parts = temp.PosId.Split(new[] { levelSeparator }, StringSplitOptions.RemoveEmptyEntries);
-						temp.PosId = parts[0];
+						var parts = item.PosId.Split(new[] { levelSeparator }, StringSplitOptions.RemoveEmptyEntries);
+						item.PosId = parts[0];
 						// This throws if the separator is present but no numeric level follows it.
 						level = int.Parse(parts[1]);
 					}
@@ -428,18 +428,18 @@ namespace CalvoLin.Micros3700
 					// the quantity loop below.
 					var addedItemRewardDiscounts = new Dictionary<string, int>();
 
-					int itemPosId = Convert.ToInt32(temp.PosId);
+					int itemPosId = Convert.ToInt32(item.PosId);
 
-					for(int i = 0; i < temp.Quantity; i++)
+					for(int i = 0; i < item.Quantity; i++)
 					{
-						var itemPriceStr = overridePrice ? temp.BasePrice.ToString("F") : string.Empty;
+						var itemPriceStr = overridePrice ? item.BasePrice.ToString("F") : string.Empty;
 
 						logger.Trace("Adding item number: " + itemPosId.ToString() + " Price: " + itemPriceStr);
-						posApiTransaction.AddMenuItem(itemPosId, itemPriceStr, temp.Notes, level, string.Empty, 0);
+						posApiTransaction.AddMenuItem(itemPosId, itemPriceStr, item.Notes, level, string.Empty, 0);
 
-						if(temp.ItemRewards != null)
+						if(item.ItemRewards != null)
 						{
-							foreach(var reward in temp.ItemRewards)
+							foreach(var reward in item.ItemRewards)
 							{
 								if(!addedItemRewardDiscounts.ContainsKey(reward.Key))
 									addedItemRewardDiscounts.Add(reward.Key, 0);
@@ -457,7 +457,7 @@ namespace CalvoLin.Micros3700
 							}
 						}
 
-						foreach(var o in temp.Options)
+						foreach(var o in item.Options)
 						{
 							for(int j = 0; j < o.Quantity; j++)
 							{
@@ -1371,11 +1371,11 @@ namespace CalvoLin.Micros3700
 				// With a single price, the item's level set decides the options. An item enabled
 				// only on one level other than 1 gets option ids and prices for that level. For
 				// example, an item active only on level 2 gets "<objNum>~~~~2" options.
-				var posPrice = item.prices[0].pos;
+				var posId = item.prices[0].pos;
 
-				if(itemEnabledLevels.ContainsKey(posPrice) && itemEnabledLevels[posPrice].Count == 1 && itemEnabledLevels[posPrice][0] != 1)
+				if(itemEnabledLevels.ContainsKey(posId) && itemEnabledLevels[posId].Count == 1 && itemEnabledLevels[posId][0] != 1)
 				{
-					var lvlIndex = itemEnabledLevels[posPrice][0];
+					var lvlIndex = itemEnabledLevels[posId][0];
 					var levelName = menuLevelNames.ContainsKey(lvlIndex) ? menuLevelNames[lvlIndex] : string.Format("Level {0}", lvlIndex);
 					var newOptionGroup = new OptionGroup()
 						{ id = optGroup.id, name = optGroup.name, max = optGroup.max, min = optGroup.min, multiselect = optGroup.multiselect, options = new List<OptionValue>(), complex = false, free_opts = 0, quantities = optGroup.quantities };

@@ -546,8 +546,8 @@ namespace CalvoLin.MicrosSimphony
 								}
 							}
 
-							var Price = overridePriceWithExceptionOption ? option.Price.ToString("F") : string.Empty;
-							logger.Trace("Adding option number: " + optionPosId + " Price: " + Price);
+							var optionPrice = overridePriceWithExceptionOption ? option.Price.ToString("F") : string.Empty;
+							logger.Trace("Adding option number: " + optionPosId + " Price: " + optionPrice);
 
 							int optionMenuLevel = 1;
 							if (optionPosId.Contains(levelSeparator))
@@ -557,7 +557,7 @@ namespace CalvoLin.MicrosSimphony
 								optionMenuLevel = int.Parse(posIdArray[1]);
 							}
 							var condiment = createCondiment(int.Parse(optionPosId),
-								Price, exceptionOptionName, optionMenuLevel, string.Empty);
+								optionPrice, exceptionOptionName, optionMenuLevel, string.Empty);
 							condiments.Add(condiment);
 						}
 					}
@@ -652,16 +652,16 @@ namespace CalvoLin.MicrosSimphony
 			// unchanged.
 			if (phone.Length == 10)
 			{
-				string country = phone.Substring(0, 3);
-				string city = phone.Substring(3, 3);
-				string number = phone.Substring(6);
-				return $"{country}-{city}-{number}";
+				string areaCode = phone.Substring(0, 3);
+				string prefix = phone.Substring(3, 3);
+				string suffix = phone.Substring(6);
+				return $"{areaCode}-{prefix}-{suffix}";
 			}
 			else if (phone.Length == 7)
 			{
-				string city = phone.Substring(0, 3);
-				string number = phone.Substring(3);
-				return $"{city}-{number}";
+				string prefix = phone.Substring(0, 3);
+				string suffix = phone.Substring(3);
+				return $"{prefix}-{suffix}";
 			}
 			return phone;
 		}

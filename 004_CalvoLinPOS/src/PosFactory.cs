@@ -104,7 +104,7 @@ namespace CalvoLin.POS
             if (Settings.Instance.PosType == "speedline")
             {
                 var speedLineSettings = GetPosSettings<SpeedLineSettings>(restaurantId, secret);
-                return new SpeedLineDataUpdater() { Settings = speedLineSettings }; ;
+                return new SpeedLineDataUpdater() { Settings = speedLineSettings };
             }
             if (Settings.Instance.PosType == "focus" || Settings.Instance.PosType == "printeronly")
             {

@@ -127,10 +127,10 @@ namespace CalvoLin.POSService {
       // When the updater is closing the service to install an update, no checks or timers are
       // started.
       if (!auBackend.ClosingForInstall) {
-        CheckEvery2Hours();
+        CheckForUpdates();
         //check for updates every X minutes (X * 60 * 1000)
         updateTimer = new System.Timers.Timer(60 * 60 * 1000); //every hour
-        updateTimer.Elapsed += (sender, args) => CheckEvery2Hours();
+        updateTimer.Elapsed += (sender, args) => CheckForUpdates();
         updateTimer.Start();
       }
     }
@@ -138,7 +138,7 @@ namespace CalvoLin.POSService {
     /// Forces an update check only if the last check was more than five minutes ago and the updater
     /// is not already in an update step.
     /// </summary>
-    private static void CheckEvery2Hours() {
+    private static void CheckForUpdates() {
       //wait 5 minutes
       if ((DateTime.Now - auBackend.LastCheckDate).TotalMinutes > 5) {
         if (auBackend.UpdateStepOn == wyDay.Controls.UpdateStepOn.Nothing) {
@@ -215,18 +215,18 @@ namespace CalvoLin.POSService {
         var processedDirPath = Path.Combine(processedDir, "Processed");
         if (!Directory.Exists(processedDirPath))
           Directory.CreateDirectory(processedDirPath);
-        var pathPlusDate = Path.Combine(processedDir, "Processed", fileSystemEventArgs.Name);
+        var processedPath = Path.Combine(processedDir, "Processed", fileSystemEventArgs.Name);
         var i = 1;
         // Picks the first free name in Processed, so earlier files are never overwritten. For
         // example, "menu.txt" becomes "menu (1).txt", then "menu (2).txt".
-        while (File.Exists(pathPlusDate)) {
+        while (File.Exists(processedPath)) {
           var extension = Path.GetExtension(fileSystemEventArgs.Name);
           var nameWithoutEx = Path.GetFileNameWithoutExtension(fileSystemEventArgs.Name);
-          pathPlusDate = Path.Combine(processedDir, "Processed", nameWithoutEx + " (" + i++ + ")" + extension);
+          processedPath = Path.Combine(processedDir, "Processed", nameWithoutEx + " (" + i++ + ")" + extension);
         }
-        EventLog.WriteEntry("Moving Menu: " + pathPlusDate + " - File: " + fileSystemEventArgs.Name);
+        EventLog.WriteEntry("Moving Menu: " + processedPath + " - File: " + fileSystemEventArgs.Name);
 
-        File.Move(fileSystemEventArgs.FullPath, pathPlusDate);
+        File.Move(fileSystemEventArgs.FullPath, processedPath);
       }
       catch (Exception ex) {
         var message = "Error uploading menu: " + ex.Message + " Stack: " + ex.StackTrace;
@@ -285,16 +285,16 @@ namespace CalvoLin.POSService {
         var processedDirPath = Path.Combine(processedDir, "Processed");
         if (!Directory.Exists(processedDirPath))
           Directory.CreateDirectory(processedDirPath);
-        var pathPlusDate = Path.Combine(processedDir, "Processed", fileSystemEventArgs.Name);
+        var processedPath = Path.Combine(processedDir, "Processed", fileSystemEventArgs.Name);
         var i = 1;
-        while (File.Exists(pathPlusDate)) {
+        while (File.Exists(processedPath)) {
           var extension = Path.GetExtension(fileSystemEventArgs.Name);
           var nameWithoutEx = Path.GetFileNameWithoutExtension(fileSystemEventArgs.Name);
-          pathPlusDate = Path.Combine(processedDir, "Processed", nameWithoutEx + " (" + i++ + ")" + extension);
+          processedPath = Path.Combine(processedDir, "Processed", nameWithoutEx + " (" + i++ + ")" + extension);
         }
-        EventLog.WriteEntry("Moving Menu: " + pathPlusDate + " - File: " + fileSystemEventArgs.Name);
+        EventLog.WriteEntry("Moving Menu: " + processedPath + " - File: " + fileSystemEventArgs.Name);
 
-        File.Move(fileSystemEventArgs.FullPath, pathPlusDate);
+        File.Move(fileSystemEventArgs.FullPath, processedPath);
       }
       catch (Exception ex) {
         var message = "Error uploading menu: " + ex.Message + " Stack: " + ex.StackTrace;

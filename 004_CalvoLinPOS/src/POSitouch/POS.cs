@@ -168,12 +168,12 @@ namespace CalvoLin.POS.POSitouch
                     // Start the outer loop of reading a row and testing/writing it
                     while (reader.BaseStream.Position + recordSize <= totalBytes)
                     {
-                        byte[] rows = reader.ReadBytes(recordSize);
+                        byte[] record = reader.ReadBytes(recordSize);
 
                         // Check if the first byte is either 20h, or 2Ah
-                        if ((rows[0] == 0x20 || rows[0] == 0x2A))
+                        if ((record[0] == 0x20 || record[0] == 0x2A))
                         {
-                            writer.Write(rows);
+                            writer.Write(record);
                             validRecords++;
                         }
                         else
@@ -330,9 +330,9 @@ namespace CalvoLin.POS.POSitouch
         /// Categories are matched by their combined name string, so two code pairs that resolve to
         /// the same names share one category.
         /// </summary>
-        private static PosMenuCategory GetCategory(List<PosMenuCategory> categories, DataRowCollection dataSetRows1, DataRowCollection dataSetRows2, PosItem posItem)
+        private static PosMenuCategory GetCategory(List<PosMenuCategory> categories, DataRowCollection majorCategoryRows, DataRowCollection minorCategoryRows, PosItem posItem)
         {
-            string categoryName = GetCategoryName(dataSetRows1, dataSetRows2, posItem);
+            string categoryName = GetCategoryName(majorCategoryRows, minorCategoryRows, posItem);
 
             var category = categories.FirstOrDefault(c => c.name == categoryName);
 
@@ -354,11 +354,11 @@ namespace CalvoLin.POS.POSitouch
         /// Returns "Major Minor". An unmatched major or minor gives an empty part, so the result
         /// can be " " or carry a trailing space.
         /// </summary>
-        private static string GetCategoryName(DataRowCollection dataSetRows1, DataRowCollection dataSetRows2, PosItem posItem)
+        private static string GetCategoryName(DataRowCollection majorCategoryRows, DataRowCollection minorCategoryRows, PosItem posItem)
         {
             //make sure this continues to work for manually added items
             var majorName = string.Empty;
-            foreach (DataRow row in dataSetRows1)
+            foreach (DataRow row in majorCategoryRows)
             {
                 if (row["CODE"].ToString() == posItem.major_category)
                 {
@@ -368,7 +368,7 @@ namespace CalvoLin.POS.POSitouch
             }
 
             var minorName = string.Empty;
-            foreach (DataRow row in dataSetRows2)
+            foreach (DataRow row in minorCategoryRows)
             {
                 // Minor codes repeat across majors, so a minor matches only together with its
                 // major number.

@@ -42,8 +42,8 @@ namespace CalvoLin.POS.SpeedLine
                 sslStream.AuthenticateAsClient(certificate.FriendlyName, certificateCollection,
                                                SslProtocols.Tls12, false);
 
-                byte[] messsage = Encoding.UTF8.GetBytes(xml);
-                sslStream.Write(messsage, 0, messsage.Length);
+                byte[] message = Encoding.UTF8.GetBytes(xml);
+                sslStream.Write(message, 0, message.Length);
                 var response = ReadMessage(sslStream);
                 if (logger.IsTraceEnabled)
                 {
