@@ -199,7 +199,7 @@ namespace CalvoLin.Core
         /// </summary>
         public static List<Order> MaterializeOrders(string orderData)
         {
-            var orders = ((JObject)JObject.Parse(orderData)).SelectToken("orders");
+            var orders = JObject.Parse(orderData).SelectToken("orders");
             var newOrders = new List<Order>();
             foreach (var o in orders)
             {
@@ -220,7 +220,7 @@ namespace CalvoLin.Core
             using (var webClient = new System.Net.WebClient())
             {
                 string json = webClient.DownloadString(urlRequest);
-                JToken orders = ((JObject)JObject.Parse(json)).SelectToken("orders");
+                JToken orders = JObject.Parse(json).SelectToken("orders");
                 
                 return orders.Select(o => MaterializeOrder(o));
             }

@@ -584,9 +584,8 @@ namespace CalvoLin.POS
                 {
                     try
                     {
-                        string response = client.DownloadString(SecurityHelper.GetUrlBase() + "admin/api/pos/type/" + this.RestaurantId + "?secret=" + this.Secret);
                         // The raw response body becomes the POS type unchanged.
-                        return response;
+                        return client.DownloadString(SecurityHelper.GetUrlBase() + "admin/api/pos/type/" + this.RestaurantId + "?secret=" + this.Secret);
                     }
                     catch (WebException ex)
                     {
