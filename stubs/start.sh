@@ -10,7 +10,7 @@
 set -e
 root="$(cd "$(dirname "$0")/.." && pwd)"
 run="$root/run"
-exe="$root/005_CalvoLinPOSService/bin/Debug/net48"
+exe="$root/CalvoLin.POSService/bin/Debug/net48"
 
 stop() {
   for pid in "$run"/*.pid; do
