@@ -17,7 +17,7 @@ namespace CalvoLin.POS
     /// </summary>
     public class Settings : INotifyPropertyChanged
     {
-        private string printerName { get; set; }
+        private string printerName;
         public string PrinterName
         {
             get
@@ -34,7 +34,7 @@ namespace CalvoLin.POS
             }
         }
 
-        private string secondPrinterName { get; set; }
+        private string secondPrinterName;
         public string SecondPrinterName
         {
             get
@@ -285,7 +285,7 @@ namespace CalvoLin.POS
             }
         }
 
-        private string posType { get; set; }
+        private string posType;
         public string PosType
         {
             get

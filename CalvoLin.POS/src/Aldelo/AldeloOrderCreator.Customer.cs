@@ -29,13 +29,13 @@ namespace CalvoLin.POS.Aldelo
                     order.CustomerAddress = "No Address";
                 }
 
-                dynamic result2 = _api.ExecuteGetXmlReturn("select PremiseZipCode from GeneralSettings");
+                dynamic settingsResult = _api.ExecuteGetXmlReturn("select PremiseZipCode from GeneralSettings");
 
-                string xml2 = (string)result2.ToXml();
+                string settingsXml = (string)settingsResult.ToXml();
 
-                XElement xdoc2 = XElement.Parse(xml2);
+                XElement settingsDoc = XElement.Parse(settingsXml);
 
-                XElement zipCode = xdoc2.Descendants("PremiseZipCode").FirstOrDefault();
+                XElement zipCode = settingsDoc.Descendants("PremiseZipCode").FirstOrDefault();
 
                 //if the store zipcode returns something use it
                 if (zipCode != null)
@@ -43,14 +43,14 @@ namespace CalvoLin.POS.Aldelo
                     order.ZipCode = (string)zipCode;
                 }
 
-                var cp = CustomerPhone(order);
+                var phone = CustomerPhone(order);
 
-                string query = string.Format("insert into CustomerFiles (CustomerName, PhoneNumber, DeliveryAddress, ZipCode, DeliveryCharge, DeliveryComp, RowGUID) values ('{0}', '{1}', '{2}', '{3}', '{4}', 0, '{5}')", order.CustomerName.EscapeQueryParam(), cp.EscapeQueryParam(), order.CustomerAddress.EscapeQueryParam(), order.ZipCode.EscapeQueryParam(), order.DeliveryFee, Guid.NewGuid());
+                string query = string.Format("insert into CustomerFiles (CustomerName, PhoneNumber, DeliveryAddress, ZipCode, DeliveryCharge, DeliveryComp, RowGUID) values ('{0}', '{1}', '{2}', '{3}', '{4}', 0, '{5}')", order.CustomerName.EscapeQueryParam(), phone.EscapeQueryParam(), order.CustomerAddress.EscapeQueryParam(), order.ZipCode.EscapeQueryParam(), order.DeliveryFee, Guid.NewGuid());
 
                 if (sendAddressLine2ToDeliveryRemarks && !string.IsNullOrWhiteSpace(order.AddressLine2))
                 {
                     //insert into DeliveryRemarks
-                    query = string.Format("insert into CustomerFiles (CustomerName, PhoneNumber, DeliveryAddress, DeliveryRemarks, ZipCode, DeliveryCharge, DeliveryComp, RowGUID) values ('{0}', '{1}', '{2}', '{3}', '{4}', '{5}', 0, '{6}')", order.CustomerName.EscapeQueryParam(), cp.EscapeQueryParam(), order.AddressLine1.EscapeQueryParam(), order.AddressLine2.EscapeQueryParam(), order.ZipCode.EscapeQueryParam(), order.DeliveryFee, Guid.NewGuid());
+                    query = string.Format("insert into CustomerFiles (CustomerName, PhoneNumber, DeliveryAddress, DeliveryRemarks, ZipCode, DeliveryCharge, DeliveryComp, RowGUID) values ('{0}', '{1}', '{2}', '{3}', '{4}', '{5}', 0, '{6}')", order.CustomerName.EscapeQueryParam(), phone.EscapeQueryParam(), order.AddressLine1.EscapeQueryParam(), order.AddressLine2.EscapeQueryParam(), order.ZipCode.EscapeQueryParam(), order.DeliveryFee, Guid.NewGuid());
                 }
 
                 //on second call, we failed to create the customer
