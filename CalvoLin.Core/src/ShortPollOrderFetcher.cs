@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Newtonsoft.Json;
-using System.Runtime.InteropServices;
 
 namespace CalvoLin.Core
 {
@@ -16,7 +15,7 @@ namespace CalvoLin.Core
 
         private Timer timer = new Timer();
 
-        public ShortPollOrderFetcher(string restaurantId, string secretKey, [Optional] string orderType)
+        public ShortPollOrderFetcher(string restaurantId, string secretKey, string orderType = null)
         {
             this.restaurantId = restaurantId;
             this.secretKey = secretKey;

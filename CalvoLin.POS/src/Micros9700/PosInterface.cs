@@ -7,7 +7,6 @@ using CalvoLin.Core;
 using NLog;
 using CalvoLin.POS.Micros9700TS6;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using System.Linq;
 using Newtonsoft.Json;
 
@@ -384,7 +383,7 @@ namespace CalvoLin.POS.Micros9700 {
         /// try and catch in the calling Get methods never see query errors. Rows with a blank key
         /// or name are dropped, and the connection is only closed if enumeration runs to the end.
         /// </summary>
-        internal IEnumerable<PosNamedItem> GetNamedItems(string query, string keyFieldName, [Optional]string valueFieldName) {
+        internal IEnumerable<PosNamedItem> GetNamedItems(string query, string keyFieldName, string valueFieldName = null) {
             if (OpenDatabase()) {
                 using (SqlCommand cmd = new SqlCommand(query, conn)) {
                     using (SqlDataReader r = cmd.ExecuteReader()) {
